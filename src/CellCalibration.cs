@@ -350,7 +350,7 @@ namespace JaldaTix
 
                 // Right and left sides of a station use separate coil and register addresses.
                 // Every message in this class picks its address from Side.
-                if (_stationData.Side == StationData.StationSide.Right)
+                if (_stationData.Side == StationSide.Right)
                 {
                     EStp.StartMemory = 3;
                 }
@@ -375,7 +375,7 @@ namespace JaldaTix
             LoadCellCal.UnitAddress = _stationData.Address;
             LoadCellCal.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
 
-            if (_stationData.Side == StationData.StationSide.Right)
+            if (_stationData.Side == StationSide.Right)
             {
                 LoadCellCal.StartMemory = 7;
             }
@@ -396,7 +396,7 @@ namespace JaldaTix
             NozzleRate.UnitAddress = _stationData.Address;
             NozzleRate.MessageType = ModbusMessage.MessageTypes.WriteMultipleRegister;
 
-            if (_stationData.Side == StationData.StationSide.Right)
+            if (_stationData.Side == StationSide.Right)
             {
                 NozzleRate.StartMemory = 08;
             }
@@ -419,7 +419,7 @@ namespace JaldaTix
             EnableCal.UnitAddress = _stationData.Address;
             EnableCal.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
 
-            if (_stationData.Side == StationData.StationSide.Right)
+            if (_stationData.Side == StationSide.Right)
             {
                 EnableCal.StartMemory = 1;
             }
@@ -522,7 +522,7 @@ namespace JaldaTix
                     EStp.UnitAddress = _stationData.Address;
                     EStp.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
 
-                    if (_stationData.Side == StationData.StationSide.Right)
+                    if (_stationData.Side == StationSide.Right)
                     {
                         EStp.StartMemory = 3;
                     }
@@ -585,7 +585,7 @@ namespace JaldaTix
 
                 btnMulti.Visible = false;
             }
-            else if (_stationData.ErrorState != StationData.StationErrorState.none)
+            else if (_stationData.ErrorState != StationData.StationErrorState.NoError)
             {
                 StringBuilder sb = new StringBuilder();
 
@@ -763,7 +763,7 @@ namespace JaldaTix
             CalibrateValues.UnitAddress = _stationData.Address;
             CalibrateValues.MessageType = ModbusMessage.MessageTypes.WriteMultipleRegister;
 
-            if (_stationData.Side == StationData.StationSide.Right)
+            if (_stationData.Side == StationSide.Right)
             {
                 CalibrateValues.StartMemory = 18;
             }
@@ -798,7 +798,7 @@ namespace JaldaTix
             StopCalMode.UnitAddress = _stationData.Address;
             StopCalMode.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
 
-            if (_stationData.Side == StationData.StationSide.Right)
+            if (_stationData.Side == StationSide.Right)
             {
                 StopCalMode.StartMemory = 4;
             }

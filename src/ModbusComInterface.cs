@@ -2,6 +2,53 @@ using System;
 
 namespace JaldaTix
 {
+    #region "Enums and Delegates"
+
+    public enum SerialPortState
+    {
+        Closed,
+        Opening,
+        Open,
+        Closing,
+        Error
+    }
+
+    public enum SetSerialPortState
+    {
+        Open,
+        Close,
+        Ignore
+    }
+
+    public delegate void FailedMessage_Handler(object sender, FailedMessageArgs e);
+    public delegate void ReceivedMessage_Handler(object sender, ReceivedMessageArgs e);
+    public delegate void ThrowError_Handler(object sender, ThrowErrorArgs e);
+    public delegate void UpdatePortState_Handler(object sender, UpdatePortStateArgs e);
+
+    #endregion
+
+    #region "Interface"
+
+    /// <summary>
+    /// The serial link to the stations, as the controls use it.
+    /// </summary>
+    public interface IMODBUS
+    {
+        event FailedMessage_Handler FailedMessage;
+        event ReceivedMessage_Handler ReceivedMessage;
+        event ThrowError_Handler ThrowError;
+        event UpdatePortState_Handler UpdatePortState;
+
+        SerialPortState PortState { get; }
+        int TXMessageCount { get; }
+
+        void AddMessage(ModbusMessage message);
+        bool SetPortName(string PortName, SetSerialPortState PortState);
+        void SetPortState(SetSerialPortState PortState);
+    }
+
+    #endregion
+
     #region "Event Arguments"
 
     /// <summary>

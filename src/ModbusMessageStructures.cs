@@ -27,6 +27,15 @@ namespace JaldaTix
     /// </summary>
     public class ModbusMessage : ICloneable
     {
+        /// <summary>
+        /// Modbus function codes, as MessageType holds them.
+        /// </summary>
+        public static class MessageTypes
+        {
+            public const byte ForceSingleCoil = 0x05;
+            public const byte WriteMultipleRegister = 0x10;
+        }
+
         public byte UnitAddress;
         public byte MessageType;
         public ushort StartMemory;

@@ -3,6 +3,12 @@ using System.Collections.Generic;
 
 namespace JaldaTix {
 
+  public enum UnitsType
+  {
+    millimeters,
+    inches
+  }
+
   #region class BucketClass
 
   [Serializable()]

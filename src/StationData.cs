@@ -10,6 +10,23 @@ using System.Drawing;
 
 namespace JaldaTix
 {
+    public enum StationSide
+    {
+        Left,
+        Right
+    }
+
+    /// <summary>
+    /// Indices of the unit tree's status images: blank, green, yellow and red.
+    /// </summary>
+    public enum StationStatusIcons
+    {
+        N_A,
+        Active,
+        Repair,
+        Failed
+    }
+
     [Serializable]
     public class StationData
     {

@@ -1,0 +1,28 @@
+using System.Windows.Forms;
+using JaldaTix;
+using Xunit;
+
+public class StartTests
+{
+    [Fact]
+    public void MainWindowHostsAStationControlForEachSideOfEachUnit()
+    {
+        using (FormMain form = new FormMain())
+        {
+            CalibMain main = (CalibMain)form.Controls["calibMain"];
+            TreeNodeCollection nodes = main.tvUnitList.Nodes;
+            Assert.Equal("All Stations", nodes[0].Text);
+            Assert.Equal(2 + JaldaTix.Properties.Settings.Default.NumberOfUnits, nodes.Count);
+            for (int unit = 1; unit <= JaldaTix.Properties.Settings.Default.NumberOfUnits; unit++)
+            {
+                TreeNode node = nodes[unit + 1];
+                Assert.Equal(unit.ToString("D2"), node.Text);
+                StationCtrl left = (StationCtrl)node.Nodes[0].Tag, right = (StationCtrl)node.Nodes[1].Tag;
+                Assert.Equal(StationSide.Left, left.Data.Side);
+                Assert.Equal(StationSide.Right, right.Data.Side);
+                Assert.Equal(unit, left.Data.Address);
+                Assert.Same(main.ReportInstance, left.ReportInstance);
+            }
+        }
+    }
+}
