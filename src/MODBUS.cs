@@ -770,8 +770,9 @@ namespace JaldaTix
                 }
                 else
                 {
-                    m_PortState = SerialPortState.Closed;
-                    OnUpdatePortState(new UpdatePortStateArgs(SerialPortState.Closed));
+                    // A port that failed to open stays shown as an error while the retry waits.
+                    m_PortState = m_PortOpenError ? SerialPortState.Error : SerialPortState.Closed;
+                    OnUpdatePortState(new UpdatePortStateArgs(m_PortState));
                 }
                 m_OpeningPort = false;
             }
@@ -1561,6 +1562,9 @@ namespace JaldaTix
                 {
                     SerialPort_OpenTimeout.Stop();
                     m_PortStateSetPoint = false;
+                    // A port in error that is not open is closed as far as the caller is concerned.
+                    m_PortState = SerialPortState.Closed;
+                    OnUpdatePortState(new UpdatePortStateArgs(m_PortState));
                 }
             }
         }

@@ -28,6 +28,7 @@ namespace JaldaTix
         /// </summary>
         private void InitializeComponent()
         {
+            this.components = new System.ComponentModel.Container();
             this.lvStations = new System.Windows.Forms.ListView();
             this.chStation = new System.Windows.Forms.ColumnHeader();
             this.chComms = new System.Windows.Forms.ColumnHeader();
@@ -38,6 +39,7 @@ namespace JaldaTix
             this.chCycle = new System.Windows.Forms.ColumnHeader();
             this.chUnit = new System.Windows.Forms.ColumnHeader();
             this.chStatus = new System.Windows.Forms.ColumnHeader();
+            this.tmrRefresh = new System.Windows.Forms.Timer(this.components);
             this.SuspendLayout();
             // 
             // lvStations
@@ -104,6 +106,11 @@ namespace JaldaTix
             this.chStatus.Text = "Status";
             this.chStatus.Width = 220;
             // 
+            // tmrRefresh
+            // 
+            this.tmrRefresh.Interval = 1000;
+            this.tmrRefresh.Tick += new System.EventHandler(this.tmrRefresh_Tick);
+            // 
             // StationOverview
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
@@ -128,5 +135,6 @@ namespace JaldaTix
         private System.Windows.Forms.ColumnHeader chCycle;
         private System.Windows.Forms.ColumnHeader chUnit;
         private System.Windows.Forms.ColumnHeader chStatus;
+        private System.Windows.Forms.Timer tmrRefresh;
     }
 }

@@ -41,7 +41,16 @@ namespace JaldaTix
             UpdateStation(_stations.IndexOf(e.Data));
         }
 
+        /// <summary>
+        /// Comms state changes raise no event, so the shown page is also refreshed each second.
+        /// </summary>
         private void StationOverview_VisibleChanged(object sender, EventArgs e)
+        {
+            tmrRefresh.Enabled = Visible;
+            tmrRefresh_Tick(sender, e);
+        }
+
+        private void tmrRefresh_Tick(object sender, EventArgs e)
         {
             for (int i = 0; i < _stations.Count; i++) UpdateStation(i);
         }

@@ -78,6 +78,7 @@ namespace JaldaTix.Properties
         private System.Data.DataColumn dataColumn12;
         private System.Data.DataColumn dataColumn13;
         private System.Windows.Forms.Label lblHeader;
+        private System.Windows.Forms.Label lblStationInfo;
         private System.Windows.Forms.ProgressBar pbTestDispensed;
         private System.Data.DataColumn dataColumn1;
         private System.Data.DataColumn dataColumn14;
@@ -315,6 +316,11 @@ namespace JaldaTix.Properties
             // tip counters
             lblTestCountLeft.Text = _stationData.TipCount[0].ToString();
             lblTestCountRight.Text = _stationData.TipCount[1].ToString();
+
+            // station as it reports itself
+            lblStationInfo.Text = String.Format("Station {0}   v{1}   Load cell {2}   Cycle: {3}",
+                new String(_stationData.StationSerial).TrimEnd('\0'), _stationData.StationVersion,
+                new String(_stationData.LoadCellSerial).TrimEnd('\0'), _stationData.CycleState);
 
             // status output
             lock( _stationData.OutputStream_lock ) {
@@ -649,6 +655,7 @@ namespace JaldaTix.Properties
             this.label28 = new System.Windows.Forms.Label();
             this.label27 = new System.Windows.Forms.Label();
             this.lblHeader = new System.Windows.Forms.Label();
+            this.lblStationInfo = new System.Windows.Forms.Label();
             this.testDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.rateDataGridViewTextBoxColumn = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.AvgRate = new System.Windows.Forms.DataGridViewTextBoxColumn();
@@ -1388,6 +1395,14 @@ namespace JaldaTix.Properties
             this.lblHeader.Text = "01 Right";
             this.lblHeader.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             // 
+            // lblStationInfo
+            // 
+            this.lblStationInfo.AutoSize = true;
+            this.lblStationInfo.Location = new System.Drawing.Point(10, 44);
+            this.lblStationInfo.Name = "lblStationInfo";
+            this.lblStationInfo.Size = new System.Drawing.Size(0, 13);
+            this.lblStationInfo.TabIndex = 5;
+            // 
             // testDataGridViewTextBoxColumn
             // 
             this.testDataGridViewTextBoxColumn.DataPropertyName = "Test";
@@ -1497,6 +1512,7 @@ namespace JaldaTix.Properties
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.lblStationInfo);
             this.Controls.Add(this.lblHeader);
             this.Controls.Add(this.groupBox4);
             this.Controls.Add(this.groupBox3);
