@@ -427,6 +427,7 @@ namespace JaldaTix
             RunInCount = Data.RunInCount;
             TestBothReedSwitches = Data.TestBothReedSwitches;
             Tests = Data.Tests;
+            WettingCycle = Data.WettingCycle;
         }
 
         protected void OnHistoryDataUpdated(StationDataUpdatedArgs e)
