@@ -1,4 +1,5 @@
 using System;
+using System.Data.OleDb;
 using System.IO;
 using System.Windows.Forms;
 using JaldaTix.Properties;
@@ -13,13 +14,29 @@ namespace JaldaTix
         public static readonly string AppDataLoc = Directory.CreateDirectory(Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "JaldaTix")).FullName;
         public static readonly string ImageDirectory = AppDataLoc + "\\Images";
-        public static readonly string DBFileConnStr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + AppDataLoc + "\\TestData.accdb";
+        private static readonly string DBFile = AppDataLoc + "\\TestData.accdb";
+        public static readonly string DBFileConnStr = "Provider=Microsoft.ACE.OLEDB.12.0;Data Source=" + DBFile;
         public static ModelGroup TbrgModels = LoadModels();
 
         private static IMODBUS IComms = MODBUS.Instance;
 
         private delegate void UpdatePortState_Delegate(object sender, UpdatePortStateArgs e);
         private delegate void ThrowError_Delegate(object sender, ThrowErrorArgs e);
+
+        /// <summary>
+        /// Makes the empty results database from .\Data\TestData.sql when there is none yet.
+        /// </summary>
+        static FormMain()
+        {
+            if (!File.Exists(DBFile))
+            {
+                using (OleDbConnection database = new OleDbConnection(DBFileConnStr))
+                {
+                    database.Open();
+                    new OleDbCommand(File.ReadAllText(".\\Data\\TestData.sql"), database).ExecuteNonQuery();
+                }
+            }
+        }
 
         public FormMain()
         {
@@ -70,6 +87,8 @@ namespace JaldaTix
 
         private void IComms_UpdatePortState(object sender, UpdatePortStateArgs e)
         {
+            // The port's threads may report before the window is shown or after it is closed.
+            if (!IsHandleCreated) return;
             if (InvokeRequired)
             {
                 BeginInvoke(new UpdatePortState_Delegate(IComms_UpdatePortState), new object[] { sender, e });
@@ -80,6 +99,8 @@ namespace JaldaTix
 
         private void IComms_ThrowError(object sender, ThrowErrorArgs e)
         {
+            // The port's threads may report before the window is shown or after it is closed.
+            if (!IsHandleCreated) return;
             if (InvokeRequired)
             {
                 BeginInvoke(new ThrowError_Delegate(IComms_ThrowError), new object[] { sender, e });

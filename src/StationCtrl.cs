@@ -1287,7 +1287,7 @@ namespace JaldaTix
                     );
                     Insert.Parameters.AddWithValue("TestTestID", Test.DatabaseID);
                     Insert.Parameters.AddWithValue("TestProductID", String.Format("{0}_{1}", Data.Model.Name, Data.Model.Serial));
-                    Insert.Parameters.AddWithValue("TestStationID", Data.StationSerial.ToString());
+                    Insert.Parameters.AddWithValue("TestStationID", new String(Data.StationSerial).TrimEnd('\0'));
                     Insert.Parameters.AddWithValue("TestTestDate", String.Format("{0:D2}/{1:D2}/{2:D4}", Test.TimeStampEnd.Day,
                         Test.TimeStampEnd.Month, Test.TimeStampEnd.Year));
                     Insert.Parameters.AddWithValue("TestTestTime", Test.TimeStampEnd.ToLongTimeString());

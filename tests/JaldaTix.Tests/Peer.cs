@@ -7,22 +7,27 @@ using System.Threading.Tasks;
 using JaldaTix;
 
 /// <summary>
-/// The station end of a socat pseudo-terminal pair whose other end is the port MODBUS opens.
+/// The station end of a socat pseudo-terminal pair whose other end is the port MODBUS opens:
+/// the test itself, or the station stand-in when its arguments are given.
 /// </summary>
 public sealed class Peer : IDisposable
 {
     private readonly Process _socat;
+    private readonly Process _standIn;
     private readonly FileStream _stream;
     private readonly List<byte> _pending = new List<byte>();
 
-    public Peer(string portName)
+    public Peer(string portName, string standInArgs = null)
     {
         string peerName = "peer" + portName;
         File.Delete(portName);
         File.Delete(peerName);
         _socat = Process.Start(new ProcessStartInfo("socat", String.Format("PTY,link={0},raw,echo=0 PTY,link={1},raw,echo=0", portName, peerName)) { UseShellExecute = false });
         for (int i = 0; i < 50 && !(File.Exists(portName) && File.Exists(peerName)); i++) Thread.Sleep(100);
-        _stream = new FileStream(peerName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+        if (standInArgs == null)
+            _stream = new FileStream(peerName, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite, 1);
+        else
+            _standIn = Process.Start(new ProcessStartInfo("mono", "StationSim.exe " + peerName + " " + standInArgs) { UseShellExecute = false });
         MODBUS.Instance.SetPortName(portName, SetSerialPortState.Open);
         for (int i = 0; i < 100 && MODBUS.Instance.PortState != SerialPortState.Open; i++) Thread.Sleep(100);
     }
@@ -73,7 +78,8 @@ public sealed class Peer : IDisposable
     {
         MODBUS.Instance.SetPortState(SetSerialPortState.Close);
         for (int i = 0; i < 100 && MODBUS.Instance.PortState != SerialPortState.Closed; i++) Thread.Sleep(100);
-        _stream.Dispose();
+        if (_stream != null) _stream.Dispose();
+        if (_standIn != null) _standIn.Kill();
         _socat.Kill();
         _socat.WaitForExit();
     }

@@ -10,6 +10,14 @@ public class ProductTests
     [Fact]
     public void AModelEditedInTheProductsWindowIsSavedToTheModelsFile()
     {
+        // The program has read its models, seeding the file, before the products window opens
+        // (and before a method naming ManageProducts is compiled).
+        Assert.NotEmpty(FormMain.TbrgModels.Models);
+        EditAndSave();
+    }
+
+    private static void EditAndSave()
+    {
         using (ManageProducts form = new ManageProducts())
         {
             form.Show();

@@ -1,0 +1,90 @@
+using System;
+using Mono.Data.Sqlite;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using JaldaTix;
+using Xunit;
+
+public class TestRunTests
+{
+    // Runs one test of one iteration on unit 01 Left against the station stand-in, polled as the
+    // main window polls, and waits for the run to end.
+    private static StationData Run(string standInArgs, bool bothReedSwitches)
+    {
+        using (Peer peer = new Peer("COM23", "2 --cycle 3 " + standInArgs))
+        {
+            CalibMain main = (CalibMain)form.Controls["calibMain"];
+            StationCtrl station = (StationCtrl)main.tvUnitList.Nodes[2].Nodes[0].Tag;
+            StationData data = station.Data;
+            data.Model = FormMain.TbrgModels.DefaultModel.ToSelectModel();
+            data.Model.Serial = "SN" + DateTime.Now.Ticks;
+            data.TestBothReedSwitches = bothReedSwitches;
+            data.WettingCycle = false;
+            data.RunIn = false;
+            StationData.Test test = new StationData.Test { Iterations = 1, Rate = 100 };
+            test.Nozzles[2] = true;
+            data.Tests = new System.Collections.Generic.List<StationData.Test> { test };
+            for (int i = 0; i < 100 && data.CycleState != StationData.CycleStates.idle; i++) Pump(100);
+
+            data.TestCompleted = false;
+            station.StartProcess();
+            for (int i = 0; i < 600 && !data.TestCompleted; i++) Pump(100);
+            return data;
+        }
+    }
+
+    // One main window polls for every run, as in the program.
+    private static readonly FormMain form = Show(new FormMain());
+
+    private static FormMain Show(FormMain form)
+    {
+        form.Show();
+        return form;
+    }
+
+    private static void Pump(int milliseconds)
+    {
+        Application.DoEvents();
+        Thread.Sleep(milliseconds);
+    }
+
+    private static object[] StoredRow(StationData data)
+    {
+        string file = FormMain.DBFileConnStr.Substring(FormMain.DBFileConnStr.IndexOf("Data Source=") + 12).Replace('\\', '/');
+        using (SqliteConnection database = new SqliteConnection("Data Source=" + file))
+        {
+            database.Open();
+            SqliteCommand select = new SqliteCommand("SELECT StationID, Count01L, Count01R, Mean, PassText, FailReason FROM TestData WHERE ProductID = @ProductID", database);
+            select.Parameters.AddWithValue("@ProductID", data.Model.Name + "_" + data.Model.Serial);
+            System.Data.Common.DbDataReader reader = select.ExecuteReader();
+            Assert.True(reader.Read());
+            object[] row = new object[reader.FieldCount];
+            reader.GetValues(row);
+            return row;
+        }
+    }
+
+    [Fact]
+    public void ATestRunAgainstTheStationIsJudgedAndStored()
+    {
+        StationData data = Run("--tips 104", false);
+        Assert.Equal("Test Complete.", data.OutputStream[0]);
+        Assert.True(data.History.Single().TestPassed);
+        object[] row = StoredRow(data);
+        Assert.Equal("STN0001", row[0]);
+        Assert.Equal(104L, Convert.ToInt64(row[1]));
+        Assert.Equal(104.0, Convert.ToDouble(row[3]));
+        Assert.Equal("Pass", row[4]);
+    }
+
+    [Fact]
+    public void ReedSwitchesTwoTipsApartFailTheTest()
+    {
+        StationData data = Run("--tips 104,102", true);
+        Assert.True(data.TestCompleted, data.CycleState + " " + data.CommsStatus + " " + String.Join("|", data.OutputStream));
+        object[] row = StoredRow(data);
+        Assert.Equal("Fail", row[4]);
+        Assert.Contains("Reed sw. mismatch", (string)row[5]);
+    }
+}
