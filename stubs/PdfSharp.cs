@@ -254,8 +254,12 @@ namespace PdfSharp.Drawing
             return new XGraphics { _pdf = gfx, PageSize = new XSize { Width = gfx.PageSize.Width, Height = gfx.PageSize.Height } };
         }
 
+        // Report scales its page by 100/72 for the hundredths of an inch of a Windows printer page;
+        // libgdiplus draws a page in points, so the scale is undone and one unit is one point.
         public static XGraphics FromGraphics(SD.Graphics graphics, XSize size)
         {
+            graphics.PageUnit = SD.GraphicsUnit.Point;
+            graphics.ScaleTransform(0.72f, 0.72f);
             return new XGraphics { _gdi = graphics, PageSize = size };
         }
 

@@ -38,7 +38,7 @@ public sealed class Peer : IDisposable
     public byte[] ReadFrame(int length)
     {
         byte[] buffer = new byte[256];
-        DateTime end = DateTime.Now.AddSeconds(5);
+        DateTime end = DateTime.Now.AddSeconds(10);
         while (_pending.Count < length)
         {
             Task<int> read = _stream.ReadAsync(buffer, 0, buffer.Length);

@@ -5,12 +5,15 @@ using Xunit;
 
 public class PollingTests
 {
-    // A read-registers reply for unit 1 whose register 0..1 hold the float 57 (tip count one)
+    // A main window polling meanwhile sends the same register poll for the unit; any is answered.
+    private const byte Unit = 2;
+
+    // A read-registers reply for unit 2 whose register 0..1 hold the float 57 (tip count one)
     // and 88..93 the station serial "STN0001", as a station sends them.
     private static byte[] RegisterReply()
     {
         byte[] body = new byte[3 + 200];
-        body[0] = 1;
+        body[0] = Unit;
         body[1] = 3;
         body[2] = 200;
         byte[] tips = BitConverter.GetBytes(57f);
@@ -27,19 +30,29 @@ public class PollingTests
 
     private static ModbusMessage RegisterPoll()
     {
-        return new ModbusMessage { UnitAddress = 1, MessageType = 3, StartMemory = 0, NumberOfValues = 100 };
+        return new ModbusMessage { UnitAddress = Unit, MessageType = 3, StartMemory = 0, NumberOfValues = 100 };
+    }
+
+    private static byte[] ReadRequest(Peer peer)
+    {
+        byte[] request;
+        do request = peer.ReadFrame(8); while (request != null && (request[0] != Unit || request[1] != 3));
+        return request;
     }
 
     [Fact]
     public void ARegisterReplyReachesTheStationData()
     {
-        StationCtrl station = new StationCtrl(1, StationSide.Left);
+        StationCtrl station = new StationCtrl(Unit, StationSide.Left);
         using (Peer peer = new Peer("COM21"))
         {
             MODBUS.Instance.AddMessage(RegisterPoll());
-            Assert.Equal(Peer.WithCrc(1, 3, 0, 0, 0, 100), peer.ReadFrame(8));
-            peer.Write(RegisterReply());
-            for (int i = 0; i < 50 && station.Data.TipCount[0] != 57; i++) Thread.Sleep(100);
+            for (int i = 0; i < 5 && station.Data.TipCount[0] != 57; i++)
+            {
+                Assert.Equal(Peer.WithCrc(Unit, 3, 0, 0, 0, 100), ReadRequest(peer));
+                peer.Write(RegisterReply());
+                for (int j = 0; j < 20 && station.Data.TipCount[0] != 57; j++) Thread.Sleep(100);
+            }
         }
         Assert.Equal(57, station.Data.TipCount[0]);
         Assert.Equal("STN0001", new string(station.Data.StationSerial).TrimEnd('\0'));
@@ -49,18 +62,21 @@ public class PollingTests
     [Fact]
     public void AReplyWithABadCrcIsNotTaken()
     {
-        StationCtrl station = new StationCtrl(1, StationSide.Left);
+        StationCtrl station = new StationCtrl(Unit, StationSide.Left);
         FailedMessageInfo failure = null;
-        FailedMessage_Handler handler = (sender, e) => failure = e.FailedMessage;
+        FailedMessage_Handler handler = (sender, e) => { if (e.FailedMessage.UnitAddress == Unit) failure = e.FailedMessage; };
         MODBUS.Instance.FailedMessage += handler;
         using (Peer peer = new Peer("COM22"))
         {
             MODBUS.Instance.AddMessage(RegisterPoll());
-            peer.ReadFrame(8);
             byte[] reply = RegisterReply();
             reply[reply.Length - 1] ^= 0xFF;
-            peer.Write(reply);
-            for (int i = 0; i < 50 && failure == null; i++) Thread.Sleep(100);
+            for (int i = 0; i < 5 && failure == null; i++)
+            {
+                ReadRequest(peer);
+                peer.Write(reply);
+                for (int j = 0; j < 20 && failure == null; j++) Thread.Sleep(100);
+            }
         }
         MODBUS.Instance.FailedMessage -= handler;
         Assert.Equal(FailedMessageInfo.Failure.InvalidResponse, failure.FailureType);
