@@ -350,13 +350,13 @@ namespace JaldaTix
 
                 // Right and left sides of a station use separate coil and register addresses.
                 // Every message in this class picks its address from Side.
-                if (_stationData.Side == StationSide.Right)
+                if (_stationData.Side == StationSide.Left)
                 {
                     EStp.StartMemory = 3;
                 }
                 else
                 {
-                    EStp.StartMemory = 13;
+                    EStp.StartMemory = 23;
                 }
 
                 EStp.Data = new object[] { true };
@@ -375,7 +375,7 @@ namespace JaldaTix
             LoadCellCal.UnitAddress = _stationData.Address;
             LoadCellCal.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
 
-            if (_stationData.Side == StationSide.Right)
+            if (_stationData.Side == StationSide.Left)
             {
                 LoadCellCal.StartMemory = 7;
             }
@@ -396,7 +396,7 @@ namespace JaldaTix
             NozzleRate.UnitAddress = _stationData.Address;
             NozzleRate.MessageType = ModbusMessage.MessageTypes.WriteMultipleRegister;
 
-            if (_stationData.Side == StationSide.Right)
+            if (_stationData.Side == StationSide.Left)
             {
                 NozzleRate.StartMemory = 08;
             }
@@ -419,7 +419,7 @@ namespace JaldaTix
             EnableCal.UnitAddress = _stationData.Address;
             EnableCal.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
 
-            if (_stationData.Side == StationSide.Right)
+            if (_stationData.Side == StationSide.Left)
             {
                 EnableCal.StartMemory = 1;
             }
@@ -522,13 +522,13 @@ namespace JaldaTix
                     EStp.UnitAddress = _stationData.Address;
                     EStp.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
 
-                    if (_stationData.Side == StationSide.Right)
+                    if (_stationData.Side == StationSide.Left)
                     {
                         EStp.StartMemory = 3;
                     }
                     else
                     {
-                        EStp.StartMemory = 13;
+                        EStp.StartMemory = 23;
                     }
 
                     EStp.Data = new object[] { true };
@@ -763,7 +763,7 @@ namespace JaldaTix
             CalibrateValues.UnitAddress = _stationData.Address;
             CalibrateValues.MessageType = ModbusMessage.MessageTypes.WriteMultipleRegister;
 
-            if (_stationData.Side == StationSide.Right)
+            if (_stationData.Side == StationSide.Left)
             {
                 CalibrateValues.StartMemory = 18;
             }
@@ -798,7 +798,7 @@ namespace JaldaTix
             StopCalMode.UnitAddress = _stationData.Address;
             StopCalMode.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
 
-            if (_stationData.Side == StationSide.Right)
+            if (_stationData.Side == StationSide.Left)
             {
                 StopCalMode.StartMemory = 4;
             }

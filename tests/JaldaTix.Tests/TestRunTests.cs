@@ -14,8 +14,7 @@ public class TestRunTests
     {
         using (Peer peer = new Peer("COM23", "2 --cycle 3 " + standInArgs))
         {
-            CalibMain main = (CalibMain)form.Controls["calibMain"];
-            StationCtrl station = (StationCtrl)main.tvUnitList.Nodes[2].Nodes[0].Tag;
+            StationCtrl station = Rig.Station(1, 0);
             StationData data = station.Data;
             data.Model = FormMain.TbrgModels.DefaultModel.ToSelectModel();
             data.Model.Serial = "SN" + DateTime.Now.Ticks;
@@ -25,28 +24,13 @@ public class TestRunTests
             StationData.Test test = new StationData.Test { Iterations = 1, Rate = 100 };
             test.Nozzles[2] = true;
             data.Tests = new System.Collections.Generic.List<StationData.Test> { test };
-            for (int i = 0; i < 100 && data.CycleState != StationData.CycleStates.idle; i++) Pump(100);
+            for (int i = 0; i < 100 && data.CycleState != StationData.CycleStates.idle; i++) Rig.Pump(100);
 
             data.TestCompleted = false;
             station.StartProcess();
-            for (int i = 0; i < 600 && !data.TestCompleted; i++) Pump(100);
+            for (int i = 0; i < 600 && !data.TestCompleted; i++) Rig.Pump(100);
             return data;
         }
-    }
-
-    // One main window polls for every run, as in the program.
-    private static readonly FormMain form = Show(new FormMain());
-
-    private static FormMain Show(FormMain form)
-    {
-        form.Show();
-        return form;
-    }
-
-    private static void Pump(int milliseconds)
-    {
-        Application.DoEvents();
-        Thread.Sleep(milliseconds);
     }
 
     private static object[] StoredRow(StationData data)
