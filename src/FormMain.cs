@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Data.OleDb;
 using System.IO;
 using System.Windows.Forms;
@@ -78,6 +79,10 @@ namespace JaldaTix
         {
             string name = (string)cmbPort.SelectedItem;
             Settings.Default.Global_PortName = name;
+            // Mono's settings provider saves an unchanged user setting as empty, so each is set again.
+            foreach (SettingsProperty property in Settings.Default.Properties)
+                if (property.Attributes[typeof(UserScopedSettingAttribute)] != null)
+                    Settings.Default[property.Name] = Settings.Default[property.Name];
             Settings.Default.Save();
             if (name == "Close")
                 IComms.SetPortState(SetSerialPortState.Close);
