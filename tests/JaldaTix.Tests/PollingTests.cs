@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using JaldaTix;
 using Xunit;
@@ -81,5 +82,25 @@ public class PollingTests
         MODBUS.Instance.FailedMessage -= handler;
         Assert.Equal(FailedMessageInfo.Failure.InvalidResponse, failure.FailureType);
         Assert.Equal(0, station.Data.TipCount[0]);
+    }
+
+    [Fact]
+    public void ChoosingAPortInTheMainWindowSavesItAndOpensIt()
+    {
+        using (Peer peer = new Peer("COM26"))
+        {
+            MODBUS.Instance.SetPortState(SetSerialPortState.Close);
+            for (int i = 0; i < 100 && MODBUS.Instance.PortState != SerialPortState.Closed; i++) Thread.Sleep(100);
+            using (FormMain form = new FormMain())
+            {
+                System.Windows.Forms.ToolStripComboBox ports = Ui.Field<System.Windows.Forms.ToolStripComboBox>(form, "cmbPort");
+                Assert.Contains("COM26", ports.Items.Cast<string>());
+                ports.SelectedItem = "COM26";
+                for (int i = 0; i < 100 && MODBUS.Instance.PortState != SerialPortState.Open; i++) Thread.Sleep(100);
+                Assert.Equal(SerialPortState.Open, MODBUS.Instance.PortState);
+                Assert.Equal("COM26", JaldaTix.Properties.Settings.Default.Global_PortName);
+                ports.SelectedItem = "Close";
+            }
+        }
     }
 }
