@@ -214,25 +214,26 @@ namespace PdfSharp.Drawing
     public class XImage
     {
         private string _path;
+        private Core.XImage _image;
 
         public static XImage FromFile(string path)
         {
-            return new XImage { _path = path };
+            return new XImage { _path = path, _image = Core.XImage.FromFile(path) };
         }
 
         public double PointWidth
         {
-            get { using (Core.XImage image = Core.XImage.FromFile(_path)) return image.PointWidth; }
+            get { return _image.PointWidth; }
         }
 
         public double PointHeight
         {
-            get { using (Core.XImage image = Core.XImage.FromFile(_path)) return image.PointHeight; }
+            get { return _image.PointHeight; }
         }
 
         internal Core.XImage ToCore()
         {
-            return Core.XImage.FromFile(_path);
+            return _image;
         }
 
         internal SD.Image ToGdi()
