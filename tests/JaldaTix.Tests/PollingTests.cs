@@ -65,7 +65,13 @@ public class PollingTests
     {
         StationCtrl station = new StationCtrl(Unit, StationSide.Left);
         FailedMessageInfo failure = null;
-        FailedMessage_Handler handler = (sender, e) => { if (e.FailedMessage.UnitAddress == Unit) failure = e.FailedMessage; };
+        // A main window polling meanwhile also has unanswered requests for the unit; only a reply
+        // that came back and was refused counts.
+        FailedMessage_Handler handler = (sender, e) =>
+        {
+            if (e.FailedMessage.UnitAddress == Unit && e.FailedMessage.FailureType == FailedMessageInfo.Failure.InvalidResponse)
+                failure = e.FailedMessage;
+        };
         MODBUS.Instance.FailedMessage += handler;
         using (Peer peer = new Peer("COM22"))
         {
@@ -80,7 +86,7 @@ public class PollingTests
             }
         }
         MODBUS.Instance.FailedMessage -= handler;
-        Assert.Equal(FailedMessageInfo.Failure.InvalidResponse, failure.FailureType);
+        Assert.NotNull(failure);
         Assert.Equal(0, station.Data.TipCount[0]);
     }
 
