@@ -16,6 +16,8 @@ public sealed class Peer : IDisposable
     private readonly Process _standIn;
     private readonly FileStream _stream;
     private readonly List<byte> _pending = new List<byte>();
+    private readonly byte[] _buffer = new byte[256];
+    private Task<int> _read;
 
     public Peer(string portName, string standInArgs = null)
     {
@@ -37,13 +39,15 @@ public sealed class Peer : IDisposable
     /// </summary>
     public byte[] ReadFrame(int length)
     {
-        byte[] buffer = new byte[256];
         DateTime end = DateTime.Now.AddSeconds(10);
         while (_pending.Count < length)
         {
-            Task<int> read = _stream.ReadAsync(buffer, 0, buffer.Length);
-            if (!read.Wait(end - DateTime.Now)) return null;
-            for (int i = 0; i < read.Result; i++) _pending.Add(buffer[i]);
+            // A read that timed out is still pending and is waited on again: a new one would
+            // wait for it without end.
+            if (_read == null) _read = _stream.ReadAsync(_buffer, 0, _buffer.Length);
+            if (!_read.Wait(end - DateTime.Now)) return null;
+            for (int i = 0; i < _read.Result; i++) _pending.Add(_buffer[i]);
+            _read = null;
         }
         byte[] frame = _pending.GetRange(0, length).ToArray();
         _pending.RemoveRange(0, length);

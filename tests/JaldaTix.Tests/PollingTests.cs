@@ -106,6 +106,9 @@ public class PollingTests
                 Assert.Equal(SerialPortState.Open, MODBUS.Instance.PortState);
                 Assert.Equal("COM26", JaldaTix.Properties.Settings.Default.Global_PortName);
                 ports.SelectedItem = "Close";
+                // The peer closes the port again only once this close has ended, or the second
+                // close could end after the next test's open and leave its port without comms.
+                for (int i = 0; i < 100 && MODBUS.Instance.PortState != SerialPortState.Closed; i++) Thread.Sleep(100);
             }
         }
     }
