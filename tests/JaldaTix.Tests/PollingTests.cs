@@ -36,8 +36,10 @@ public class PollingTests
 
     private static byte[] ReadRequest(Peer peer)
     {
+        // Other requests keep coming, so the search ends at a deadline too.
+        DateTime end = DateTime.Now.AddSeconds(30);
         byte[] request;
-        do request = peer.ReadFrame(8); while (request != null && (request[0] != Unit || request[1] != 3));
+        do request = peer.ReadFrame(8); while (request != null && (request[0] != Unit || request[1] != 3) && DateTime.Now < end);
         return request;
     }
 
