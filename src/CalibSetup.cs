@@ -258,10 +258,6 @@ namespace JaldaTix
 
             UpdateTestTable();
 
-            // This clears _station.Tests whenever BuildTests runs, including when it is called
-            // from btnTestSave_Click.
-            _station.Tests.Clear();
-
             foreach (DataRow row in dtTests.Rows)
             {
                 StationData.Test test = new StationData.Test();

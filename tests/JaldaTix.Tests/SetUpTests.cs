@@ -43,6 +43,44 @@ public class SetUpTests
         Assert.Equal(2, station.Tests[1].Iterations);
     }
 
+    // Answers the set-up dialog's file dialog with the given file, as the user does.
+    private static void Choose(CalibSetUp setup, string dialog, string file)
+    {
+        Ui.Field<FileDialog>(setup, dialog).FileName = file;
+        Timer timer = new Timer { Interval = 200 };
+        timer.Tick += (sender, e) =>
+        {
+            timer.Dispose();
+            ((Button)Application.OpenForms[Application.OpenForms.Count - 1].AcceptButton).PerformClick();
+        };
+        timer.Start();
+    }
+
+    [Fact]
+    public void ASavedTestListKeepsTheStationsTestsAndLoadsIntoAnother()
+    {
+        StationData station = SetUp(), other = new StationData();
+        string file = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid() + ".tst");
+        using (CalibSetUp setup = new CalibSetUp(station))
+        {
+            Choose(setup, "dlgSaveTest", file);
+            Ui.Call(setup, "btnTestSave_Click");
+            Ui.Call(setup, "btnCancel_Click");
+        }
+        Assert.Equal(2, station.Tests.Count);
+
+        other.Nozzles[3].Rate = 120f;
+        using (CalibSetUp setup = new CalibSetUp(other))
+        {
+            Choose(setup, "dlgLoadTest", file);
+            Ui.Call(setup, "btnTestLoad_Click");
+            Ui.Call(setup, "btnOK_Click");
+        }
+        Assert.Equal(2, other.Tests.Count);
+        Assert.True(other.Tests[1].Nozzles[3]);
+        Assert.Equal(2, other.Tests[1].Iterations);
+    }
+
     [Fact]
     public void ASavedStationLoadsBackWithItsSetUp()
     {
