@@ -164,6 +164,7 @@ namespace JaldaTix.Properties
 
         private void _stationData_UnitDataUpdated(object sender, StationData.StationDataUpdatedArgs e)
         {
+            if (!IsHandleCreated) return;
             if (InvokeRequired) {
                 BeginInvoke(new StationDataEvent_Delegate(_stationData_UnitDataUpdated), new object[] { sender, e });
                 return;
@@ -174,6 +175,7 @@ namespace JaldaTix.Properties
 
         private void _stationData_TestProgressUpdated(object sender, StationData.StationDataUpdatedArgs e)
         {
+            if (!IsHandleCreated) return;
             if (InvokeRequired) {
                 BeginInvoke(new StationDataEvent_Delegate(_stationData_TestProgressUpdated), new object[] { sender, e });
                 return;
@@ -184,6 +186,7 @@ namespace JaldaTix.Properties
 
         private void _stationData_TestListUpdated(object sender, StationData.StationDataUpdatedArgs e)
         {
+            if (!IsHandleCreated) return;
             if (InvokeRequired) {
                 BeginInvoke(new StationDataEvent_Delegate(_stationData_TestListUpdated), new object[] { sender, e });
                 return;
@@ -194,6 +197,7 @@ namespace JaldaTix.Properties
 
         private void _stationData_HistoryDataUpdated(object sender, StationData.StationDataUpdatedArgs e)
         {
+            if (!IsHandleCreated) return;
             if (InvokeRequired) {
                 BeginInvoke(new StationDataEvent_Delegate(_stationData_HistoryDataUpdated), new object[] { sender, e });
                 return;

@@ -1,3 +1,4 @@
+using System.Threading;
 using System.Windows.Forms;
 using JaldaTix;
 using Xunit;
@@ -24,5 +25,25 @@ public class StartTests
                 Assert.Same(main.ReportInstance, left.ReportInstance);
             }
         }
+    }
+
+    [Fact]
+    public void AStationUpdateArrivingAfterTheMainWindowClosedIsDropped()
+    {
+        FormMain form = new FormMain();
+        form.Show();
+        TreeView units = ((CalibMain)form.Controls["calibMain"]).tvUnitList;
+        units.SelectedNode = units.Nodes[2].Nodes[0];
+        StationData data = ((StationCtrl)units.SelectedNode.Tag).Data;
+        form.Close();
+        System.Exception failure = null;
+        Thread poll = new Thread(() =>
+        {
+            try { data.TriggerTestProgressUpdate(); }
+            catch (System.Exception ex) { failure = ex; }
+        });
+        poll.Start();
+        poll.Join();
+        Assert.Null(failure);
     }
 }
