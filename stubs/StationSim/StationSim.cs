@@ -4,7 +4,8 @@
 //
 // Use: mono StationSim.exe PORTFILE UNITS [--tips L[,R]] [--fault UNIT:Left|Right:STATE] [--cycle SECONDS]
 //   --tips   tips counted by the two reed switches in each test cycle (default 104)
-//   --fault  that station reports error STATE (StationErrorState number) on its next cycle
+//   --fault  that station reports error STATE (StationErrorState number) while its next cycle
+//            drains, and holds that cycle until stop returns it to idle
 //   --cycle  seconds a cycle takes from filling back to idle (default 6)
 using System;
 using System.Collections.Generic;
@@ -18,6 +19,7 @@ class Station
     public double Elapsed;
     public bool Testing, RunIn;
     public int Fault = -1;           // error state to report on the next cycle
+    public bool Held;                // stopped by a fault where it was, until stop
 }
 
 class Unit
@@ -160,7 +162,7 @@ static class StationSim
                 st.State = 10;
                 break;
             case 3: // stop
-                if (value) st.State = 0;
+                if (value) { st.State = 0; st.Held = false; }
                 break;
             case 4: // end calibration mode
                 break;
@@ -186,7 +188,7 @@ static class StationSim
                 foreach (Unit unit in Units)
                     foreach (Station st in unit.Stations)
                     {
-                        if (st.State == 0) continue;
+                        if (st.State == 0 || st.Held) continue;
                         int reg = 40 * st.Side;
                         double before = st.Elapsed / CycleSeconds;
                         st.Elapsed += 0.1;
@@ -196,7 +198,7 @@ static class StationSim
                         {
                             SetFloat(unit, reg + 6, st.Fault);
                             st.Fault = -1;
-                            st.State = 0;
+                            st.Held = true;
                         }
                         else if (st.Testing && st.State == 40)
                         {
