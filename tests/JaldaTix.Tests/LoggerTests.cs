@@ -12,7 +12,14 @@ public class LoggerTests
         string message = "Logged " + Guid.NewGuid();
         Logger.Log(message);
         string log = Path.Combine(FormMain.AppDataLoc, "ErrorLog.log");
-        for (int i = 0; i < 50 && !(File.Exists(log) && File.ReadAllText(log).Contains(message)); i++) Thread.Sleep(100);
-        Assert.Contains(message, File.ReadAllText(log));
+        for (int i = 0; i < 50 && !(File.Exists(log) && Read(log).Contains(message)); i++) Thread.Sleep(100);
+        Assert.Contains(message, Read(log));
+    }
+
+    // Reads the log while letting the logger's threads write: a write refused meanwhile is lost.
+    private static string Read(string log)
+    {
+        using (StreamReader reader = new StreamReader(new FileStream(log, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+            return reader.ReadToEnd();
     }
 }
