@@ -324,7 +324,7 @@ namespace JaldaTix
         }
         private void cmbBucket_DropDownClosed(object sender, EventArgs e)
         {
-            if (cmbBucket.SelectedIndex == -1)
+            if (cmbBucket.SelectedIndex == -1 && _station.Model.Bucket != null)
             {
                 cmbBucket.SelectedItem = _station.Model.Bucket.ToString();
             }
@@ -401,7 +401,7 @@ namespace JaldaTix
                     else if (dgvNozzles.Rows.Count > 1)
                         dgvNozzles.Rows[i].Cells[1].Style.BackColor = dgvNozzles.Rows[i].Cells[0].Style.BackColor;
 
-                    if ((TestNozzle[i] && NozzleSerial[i] == string.Empty))
+                    if ((TestNozzle[i] && String.IsNullOrEmpty(NozzleSerial[i])))
                         dgvNozzles.Rows[i].Cells[2].Style.BackColor = System.Drawing.Color.DarkOrange;
                     else if (dgvNozzles.Rows.Count > 1)
                         dgvNozzles.Rows[i].Cells[2].Style.BackColor = dgvNozzles.Rows[i].Cells[0].Style.BackColor;
@@ -419,7 +419,7 @@ namespace JaldaTix
                     sel = dtTests.Rows[row].Field<bool?>(col);
                     if (sel.HasValue && sel.Value)
                     {
-                        if (NozzleRate[col - 1].HasValue && NozzleSerial[col - 1] != string.Empty)
+                        if (NozzleRate[col - 1].HasValue && !String.IsNullOrEmpty(NozzleSerial[col - 1]))
                             dgvTests.Rows[row].Cells["Noz" + col.ToString()].Style.BackColor =
                            dgvTests.Rows[row].Cells["Iterations"].Style.BackColor;
                         else
@@ -526,13 +526,14 @@ namespace JaldaTix
         {
             try
             {
-                // Empty or non-numeric text throws FormatException. The box turns gold and
-                // RunInCount keeps its previous value.
+                // Empty, non-numeric or too large text throws. The box turns gold and RunInCount
+                // keeps its previous value.
                 int val = Convert.ToInt32(tbRunInCount.Text);
                 tbRunInCount.BackColor = SystemColors.Window;
                 _station.RunInCount = val;
             }
             catch (FormatException) { tbRunInCount.BackColor = Color.Gold; }
+            catch (OverflowException) { tbRunInCount.BackColor = Color.Gold; }
         }
         private void tbSerial_TextChanged(object sender, EventArgs e)
         {
@@ -645,8 +646,8 @@ namespace JaldaTix
             {
                 // A saved list gets the same positive-rate filter as OK.
                 dataTests = BuildTests();
-                // OpenFile already created or truncated the file, so a failed write is only
-                // logged.
+                // OpenFile already created or truncated the file, so a failed write is logged and
+                // the user is told.
                 using (Stream stream = dlgSaveTest.OpenFile())
                 {
                     var serializer = new DataContractSerializer(typeof(List<StationData.Test>));
@@ -658,6 +659,7 @@ namespace JaldaTix
                     {
                         Logger.Log("Failed to save test list file." + Environment.NewLine +
                                    ex.ToString());
+                        MessageBox.Show("The test list could not be saved.", "Save Test List", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     }
                 }
             }
@@ -701,7 +703,11 @@ namespace JaldaTix
         {
             // Only text cells raise this event, since check box cells edit without an editing
             // control. That is why the cast holds for the TotalRate and Iterations columns.
+            // The grid reuses its editing control, so the handlers are removed before they are
+            // added again.
             txtEditor = (DataGridViewTextBoxEditingControl)dgvTests.EditingControl;
+            txtEditor.KeyPress -= txtEditor_KeyPress;
+            txtEditor.TextChanged -= txtEditor_TextChanged;
             txtEditor.KeyPress += txtEditor_KeyPress;
             txtEditor.TextChanged += txtEditor_TextChanged;
         }

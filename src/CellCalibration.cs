@@ -410,7 +410,7 @@ namespace JaldaTix
             // and is written as 4.0f. Each float takes two registers, which is why two values fill
             // four registers from StartMemory.
             NozzleRate.Data[0] = BitConverter.GetBytes(Convert.ToSingle(nozzleReg));    // Nozzle select        (float = 2 regs)
-            NozzleRate.Data[1] = BitConverter.GetBytes(100.0f);                         // Calibration rate     (float = 2 regs)
+            NozzleRate.Data[1] = BitConverter.GetBytes(_nozzleRate);                    // Calibration rate     (float = 2 regs)
 
             IComms.AddMessage(NozzleRate);
 
@@ -944,6 +944,8 @@ namespace JaldaTix
                 _nozzleRate = calRate;
                 tbInput.BackColor = SystemColors.Window;
                 btnMulti.Click -= new EventHandler(ManualEntryRate);
+
+                ManualEntryMass_Setup();
             }
             else
             {
@@ -956,8 +958,6 @@ namespace JaldaTix
                 tbInput.Focus();
                 tbInput.SelectAll();
             }
-
-            ManualEntryMass_Setup();
         }
 
         private void ManualEntryMass_Setup()
@@ -1089,6 +1089,10 @@ namespace JaldaTix
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && _stationData != null)
+            {
+                _stationData.TestProgressUpdated -= new StationData.StationDataUpdated_Handler(_stationData_TestProgressUpdated);
             }
             base.Dispose(disposing);
         }

@@ -438,6 +438,12 @@ namespace JaldaTix
             if (_models.Models.Count > 0 && i >= 0 && _models.Models[i].Buckets.Count > 0 && j >= 0)
             {
                 _models.Models[i].Buckets.RemoveAt(j);
+                // A removed default hands over to the first bucket left, as the first bucket added
+                // becomes the default.
+                if (!_models.Models[i].Buckets.Contains(_models.Models[i].DefaultBucket))
+                {
+                    _models.Models[i].DefaultBucket = _models.Models[i].Buckets.FirstOrDefault();
+                }
             }
             //redraw the list
             DrawBucketList(sender, e);
@@ -477,7 +483,10 @@ namespace JaldaTix
             int j = lbBuckets.SelectedIndex;
             // Default is held by reference. DrawBucketList marks the bucket whose reference
             // matches.
-            _models.Models[i].DefaultBucket = _models.Models[i].Buckets[j];
+            if (_models.Models.Count > 0 && i >= 0 && _models.Models[i].Buckets.Count > 0 && j >= 0)
+            {
+                _models.Models[i].DefaultBucket = _models.Models[i].Buckets[j];
+            }
             DrawBucketList(sender, e);
         }
 
@@ -560,7 +569,10 @@ namespace JaldaTix
 
                 if (dlg == DialogResult.OK)
                 {
+                    // The editor stays open on the bad text for the user to correct.
+                    bseBucketEdit.tbSizeValue.Focus();
                     bseBucketEdit.tbSizeValue.SelectAll();
+                    return;
                 }
                 else
                 {
@@ -582,7 +594,8 @@ namespace JaldaTix
             lbBuckets.SuspendLayout();
             int modelIndex = lbModels.SelectedIndex;
             int bucketIndex = lbBuckets.SelectedIndex;
-            Model model = _models.Models[modelIndex];
+            // With no models the placeholder row is selected, and an empty model shows no buckets.
+            Model model = _models.Models.Count > 0 && modelIndex >= 0 ? _models.Models[modelIndex] : new Model();
             lbBuckets.Items.Clear();
 
             foreach (BucketClass bucket in model.Buckets)
@@ -1074,11 +1087,11 @@ namespace JaldaTix
         {
             int modelIndex = lbModels.SelectedIndex;
 
-            // Grid rows are built one per tolerance in list order, so the grid row index is also
-            // the index into Tolerances.
-            int editIndex = dgvTolerances.CurrentCell.RowIndex;
+            // Table rows are built one per tolerance in list order, so the index of the current
+            // row's table row is the index into Tolerances, however the grid is sorted.
+            int editIndex = dgvTolerances.CurrentRow == null ? -1 : _tolerances.Rows.IndexOf(((DataRowView)dgvTolerances.CurrentRow.DataBoundItem).Row);
 
-            if (_models.Models.Count > 0 && modelIndex >= 0)
+            if (_models.Models.Count > 0 && modelIndex >= 0 && editIndex >= 0)
             {
                 Model model = _models.Models[modelIndex];
 
@@ -1112,8 +1125,8 @@ namespace JaldaTix
         private void btnTolDelete_Click(object sender, EventArgs e)
         {
             int modelIndex = lbModels.SelectedIndex;
-            int toleranceIndex = dgvTolerances.CurrentCell.RowIndex;
-            if (_models.Models.Count > 0 && modelIndex >= 0)
+            int toleranceIndex = dgvTolerances.CurrentRow == null ? -1 : _tolerances.Rows.IndexOf(((DataRowView)dgvTolerances.CurrentRow.DataBoundItem).Row);
+            if (_models.Models.Count > 0 && modelIndex >= 0 && toleranceIndex >= 0)
             {
                 _models.Models[modelIndex].Tolerances.RemoveAt(toleranceIndex);
                 BuildToleranceTable();

@@ -2,6 +2,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Windows.Forms;
 
 namespace JaldaTix
@@ -114,9 +115,11 @@ namespace JaldaTix
             // failure.
             string error = string.Empty;
 
+            // The key filter lets only '.' through as the decimal point, so the boxes are read and
+            // filled in the invariant culture, whatever the user's culture.
             try
             {
-                point.Lower = Convert.ToSingle(tbLower.Text);
+                point.Lower = Convert.ToSingle(tbLower.Text, CultureInfo.InvariantCulture);
                 if (point.Lower < 0)
                 {
                     // A negative value is thrown as a FormatException so that it shares the catch
@@ -142,7 +145,7 @@ namespace JaldaTix
                     // The box takes percent but the band stores a fraction, so an entry of 5 is
                     // stored as 0.05. LoadPoint multiplies by 100 to undo this, and the two must
                     // stay paired.
-                    point.Tolerance = Convert.ToSingle(tbTolerance.Text) / 100f;
+                    point.Tolerance = Convert.ToSingle(tbTolerance.Text, CultureInfo.InvariantCulture) / 100f;
                     if (point.Tolerance < 0)
                     {
                         throw new FormatException("Value cannot be negative");
@@ -171,7 +174,7 @@ namespace JaldaTix
                     }
                     else
                     {
-                        point.Upper = Convert.ToSingle(tbUpper.Text);
+                        point.Upper = Convert.ToSingle(tbUpper.Text, CultureInfo.InvariantCulture);
                         if (point.Upper < 0)
                         {
                             throw new FormatException("Value cannot be negative");
@@ -221,10 +224,10 @@ namespace JaldaTix
          ***********************************************************************/
         private void LoadPoint(TolerancePoint pt)
         {
-            tbLower.Text = pt.Lower.ToString();
+            tbLower.Text = pt.Lower.ToString(CultureInfo.InvariantCulture);
             // This shows the stored fraction as percent, so 0.05 appears as 5.
-            tbTolerance.Text = (pt.Tolerance * 100f).ToString();
-            tbUpper.Text = pt.Upper.ToString();
+            tbTolerance.Text = (pt.Tolerance * 100f).ToString(CultureInfo.InvariantCulture);
+            tbUpper.Text = pt.Upper.ToString(CultureInfo.InvariantCulture);
         }
 
         /***********************************************************************
@@ -283,7 +286,7 @@ namespace JaldaTix
             try
             {
                 // Test Conversion
-                float val = Convert.ToSingle(tbLower.Text);
+                float val = Convert.ToSingle(tbLower.Text, CultureInfo.InvariantCulture);
                 if (val < 0)
                 {
                     throw new FormatException("Value can't be negative.");
@@ -355,7 +358,7 @@ namespace JaldaTix
             try
             {
                 // Test Conversion
-                float val = Convert.ToSingle(tbTolerance.Text);
+                float val = Convert.ToSingle(tbTolerance.Text, CultureInfo.InvariantCulture);
                 if (val < 0)
                 {
                     throw new FormatException("Value can't be negative.");
@@ -400,7 +403,7 @@ namespace JaldaTix
                 // Test Conversion
                 if (tbUpper.Text != "infinity")
                 {
-                    float val = Convert.ToSingle(tbUpper.Text);
+                    float val = Convert.ToSingle(tbUpper.Text, CultureInfo.InvariantCulture);
                     if (val < 0)
                     {
                         throw new FormatException("Value can't be negative.");
@@ -456,6 +459,10 @@ namespace JaldaTix
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                invalidInput.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -293,6 +293,8 @@ namespace JaldaTix.Properties
                         lowestTolerance = p.Tolerance;
                     }
                 }
+                // A rate outside every band has no tolerance, as the test is judged.
+                if( lowestTolerance == float.MaxValue ) lowestTolerance = 0;
 
                 if( _stationData.Model.Bucket != null ) {
                     float lowerTip, upperTip;
@@ -478,7 +480,7 @@ namespace JaldaTix.Properties
 
                 // test averages
                 newRow["Average"] = ((history.TipAverage >= 0) ? history.TipAverage.ToString("0.#") : String.Empty);
-                if( history.TipAverage >= _stationData.Model.Bucket.TheoreticalTips ) {
+                if( _stationData.Model.Bucket == null || history.TipAverage >= _stationData.Model.Bucket.TheoreticalTips ) {
                     newRow["Deviation"] = ((history.TipDeviation >= 0) ? "+" + history.TipDeviation.ToString("0.#") : String.Empty);
                 } else {
                     newRow["Deviation"] = ((history.TipDeviation >= 0) ? "-" + history.TipDeviation.ToString("0.#") : String.Empty);
@@ -529,6 +531,7 @@ namespace JaldaTix.Properties
                 _stationData.TriggerTestListUpdate();
                 _stationData.TriggerTestProgressUpdate();
             }
+            connect.Dispose();
         }
         
         // control buttons

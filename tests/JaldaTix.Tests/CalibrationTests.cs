@@ -21,7 +21,7 @@ public class CalibrationTests
         return instructor.Text;
     }
 
-    private static CellCalibration Open(string station, string mode)
+    private static CellCalibration Open(string station, string mode, string rate = "100")
     {
         CellCalibration wizard = new CellCalibration(Rig.Main.tvUnitList.Nodes);
         wizard.Show();
@@ -30,7 +30,7 @@ public class CalibrationTests
         Ui.Field<Button>(wizard, mode).PerformClick();
         ((RadioButton)wizard.Controls.Find("rbNozzle3", true)[0]).Checked = true;
         Next(wizard);
-        Ui.Field<TextBox>(wizard, "tbInput").Text = "100";
+        Ui.Field<TextBox>(wizard, "tbInput").Text = rate;
         Next(wizard);
         return wizard;
     }
@@ -39,7 +39,7 @@ public class CalibrationTests
     public void TheMeanOfThreeWeighedRunsIsSentToTheChosenSide()
     {
         using (Peer peer = new Peer("COM24", "2 --cycle 2"))
-        using (CellCalibration wizard = Open("02 Right", "btnMulti"))
+        using (CellCalibration wizard = Open("02 Right", "btnMulti", "200"))
         {
             TextBox input = Ui.Field<TextBox>(wizard, "tbInput");
             Next(wizard);
@@ -55,6 +55,8 @@ public class CalibrationTests
             Assert.StartsWith("The calibration is complete.", WaitFor(wizard, "The calibration is complete."));
             Assert.Equal(653f, Rig.Station(2, 1).Data.CalibratedMass);
             Assert.NotEqual(653f, Rig.Station(2, 0).Data.CalibratedMass);
+            // The cycle ran at the entered rate, written where the station holds its catch size.
+            Assert.Equal(200f, Rig.Station(2, 1).Data.PLCCatchSize);
         }
     }
 

@@ -1,6 +1,9 @@
+using System.ComponentModel;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using JaldaTix;
 using Xunit;
@@ -78,6 +81,66 @@ public class ProductTests
                 Assert.Equal(0.02f, editor.Result.Tolerance);
             else
                 Assert.Null(editor.Result);
+        }
+    }
+
+    [Fact]
+    public void TheToleranceEditorTakesTheDecimalPointInAnyCulture()
+    {
+        CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            using (ToleranceEditor editor = new ToleranceEditor(new TolerancePoint { Lower = 0, Upper = 100, Tolerance = 0.025f }))
+            {
+                Assert.Equal("", (string)Ui.Call(editor, "BuildPoint"));
+                Assert.Equal(0.025f, editor.Result.Tolerance);
+                Ui.Field<TextBox>(editor, "tbTolerance").Text = "1.5";
+                Ui.Call(editor, "BuildPoint");
+                Assert.Equal(0.015f, editor.Result.Tolerance);
+            }
+        }
+        finally
+        {
+            Thread.CurrentThread.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void TheProductsWindowCopesWithAModelWithoutBucketsAndWithNoModels()
+    {
+        using (ManageProducts form = new ManageProducts())
+        {
+            form.Show();
+            ListBox models = Ui.Field<ListBox>(form, "lbModels");
+            Ui.Call(form, "btnModelAdd_Click");
+            Ui.Call(form, "lbModels_EditModel");
+            Ui.Call(form, "btnBucketDefault_Click");
+            for (int i = models.Items.Count; i > 0; i--)
+                Ui.Call(form, "btnModelRemove_Click");
+            Assert.Equal("No model available", models.Items[0]);
+            Assert.Equal("No bucket available", Ui.Field<ListBox>(form, "lbBuckets").Items[0]);
+        }
+    }
+
+    [Fact]
+    public void TheToleranceButtonsTakeTheChosenRowOfTheSortedGridAndNoneOfAnEmptyOne()
+    {
+        using (ManageProducts form = new ManageProducts())
+        {
+            form.Show();
+            // The first model's bands: 0 to 100 at 2 %, 100 to 500 at 3 %.
+            DataGridView grid = Ui.Field<DataGridView>(form, "dgvTolerances");
+            grid.Sort(grid.Columns["tolerance"], ListSortDirection.Descending);
+            grid.CurrentCell = grid.Rows[0].Cells[0];
+            Ui.Call(form, "btnTolDelete_Click");
+            Assert.Equal("0  to 100", grid.Rows.Cast<DataGridViewRow>().Single().Cells["rate"].Value);
+
+            grid.CurrentCell = grid.Rows[0].Cells[0];
+            Ui.Call(form, "btnTolDelete_Click");
+            Assert.Equal(0, grid.Rows.Count);
+            Ui.Call(form, "btnTolEdit_Click");
+            Ui.Call(form, "btnTolDelete_Click");
         }
     }
 }

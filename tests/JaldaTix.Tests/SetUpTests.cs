@@ -97,4 +97,17 @@ public class SetUpTests
         Assert.Equal(200f, loaded.Tests[1].Rate);
         Assert.True(loaded.WettingCycle);
     }
+
+    [Fact]
+    public void ClosingTheBucketListOfAStationWithNoBucketChoosesNone()
+    {
+        StationData station = new StationData();
+        station.Model = FormMain.TbrgModels.DefaultModel.ToSelectModel();
+        station.Model.Bucket = null;
+        using (CalibSetUp setup = new CalibSetUp(station))
+        {
+            Ui.Call(setup, "cmbBucket_DropDownClosed");
+            Assert.Equal(-1, Ui.Field<ComboBox>(setup, "cmbBucket").SelectedIndex);
+        }
+    }
 }

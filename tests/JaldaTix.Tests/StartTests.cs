@@ -1,3 +1,4 @@
+using System.Data;
 using System.Threading;
 using System.Windows.Forms;
 using JaldaTix;
@@ -45,5 +46,18 @@ public class StartTests
         poll.Start();
         poll.Join();
         Assert.Null(failure);
+    }
+
+    [Fact]
+    public void TheStationPageShowsTheHistoryOfAModelWithNoBucket()
+    {
+        using (JaldaTix.Properties.StationUI page = new JaldaTix.Properties.StationUI())
+        {
+            StationCtrl station = new StationCtrl(2, StationSide.Right);
+            station.Data.Model.Bucket = null;
+            station.Data.History.Add(new StationData.TestHistory { ExpectedRate = 100, Iterations = 1, TipCounts = new int[,] { { 104, 104 } }, TipAverage = 104 });
+            page.LoadStationControl(station);
+            Assert.Equal("104", Ui.Field<DataTable>(page, "dtHistory").Rows[0]["Average"]);
+        }
     }
 }
