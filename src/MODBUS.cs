@@ -167,12 +167,15 @@ namespace JaldaTix
             // never reaches the port.
             message = BuildMessageStructure(message);
 
-            if (message.TxMessage != null)
+            lock (m_TXLock)
             {
-                m_TXBuffer.Add(message);
-            }
+                if (message.TxMessage != null)
+                {
+                    m_TXBuffer.Add(message);
+                }
 
-            TXClearNulls();
+                TXClearNulls();
+            }
 
             // A transmit is only started here when no exchange is in progress. Otherwise the
             // queued message is picked up by the SerialPort_Transmit call that ends the current
@@ -245,9 +248,9 @@ namespace JaldaTix
                     }
                     case 0x06:
                     {
-                        // Ten bytes are allocated. The body covers bytes 0 to 3 plus whatever
-                        // Data[0] holds from index 4, and the CRC takes the last two bytes.
-                        message.TxMessage = new byte[10];
+                        // Eight bytes are allocated. The body covers bytes 0 to 3 plus the two value
+                        // bytes of Data[0] from index 4, and the CRC takes the last two bytes.
+                        message.TxMessage = new byte[8];
                         message.TxMessage[0] = message.UnitAddress;
                         message.TxMessage[1] = message.MessageType;
 
@@ -260,9 +263,9 @@ namespace JaldaTix
 
                         buffer = ((byte[])message.Data[0]);
                         if (BitConverter.IsLittleEndian)
-                        {buffer.Reverse();}
-                        // Data[0] must hold enough bytes to fit from index 4 without writing past
-                        // the array. CopyTo throws otherwise, and that exception is caught below.
+                        {Array.Reverse(buffer);}
+                        // Data[0] must hold two bytes to fit from index 4 without writing past the
+                        // array. CopyTo throws otherwise, and that exception is caught below.
                         buffer.CopyTo(message.TxMessage, 4);
                         break;
                     }
@@ -295,12 +298,11 @@ namespace JaldaTix
 
                         buffer = new byte[byteCount];
                         index = 0;
-                        offset = byteCount - 1;
-                        // The loop walks the items from the last one backwards, filling bit 0
-                        // upward of the last byte, then the byte before it. With 10 items, item 9
-                        // goes in bit 0 of byte 1, item 2 in bit 7 of byte 1, and items 1 and 0 in
-                        // bits 0 and 1 of byte 0.
-                        for (int i = message.Data.Length - 1; i >= 0; i--)
+                        offset = 0;
+                        // As Modbus packs coils, the first item goes in bit 0 of the first byte and
+                        // the items fill each byte upward. With 10 items, item 7 goes in bit 7 of
+                        // byte 0, and items 8 and 9 in bits 0 and 1 of byte 1.
+                        for (int i = 0; i < message.Data.Length; i++)
                         {
                             if ((bool)message.Data[i])
                             {
@@ -310,7 +312,7 @@ namespace JaldaTix
                             if (index >= 8)
                             {
                                 index = 0;
-                                offset--;
+                                offset++;
                             }
                         }
                         buffer.CopyTo(message.TxMessage, 7);
@@ -461,10 +463,10 @@ namespace JaldaTix
         {
             try
             {
-                // Keeps the first 50 entries and removes everything after index 50.
+                // Keeps the newest 50 entries and removes the older ones before them.
                 if (m_RXHistory.Count > 50)
                 {
-                    m_RXHistory.RemoveRange(50, m_RXHistory.Count - 50);
+                    m_RXHistory.RemoveRange(0, m_RXHistory.Count - 50);
                 }
             }
             catch
@@ -566,7 +568,7 @@ namespace JaldaTix
                 {
                     m_PortState = SerialPortState.Error;
                 }
-                OnUpdatePortState(new UpdatePortStateArgs(SerialPortState.Closed));
+                OnUpdatePortState(new UpdatePortStateArgs(m_PortState));
 
             }
             //If the state has been set back to open while the port is closing, run the open function again
@@ -770,6 +772,11 @@ namespace JaldaTix
                 }
                 else
                 {
+                    // Five failures end the loop, and the open is tried again after 30 s.
+                    if (serialError)
+                    {
+                        SerialPort_OpenTimeout.Start();
+                    }
                     // A port that failed to open stays shown as an error while the retry waits.
                     m_PortState = m_PortOpenError ? SerialPortState.Error : SerialPortState.Closed;
                     OnUpdatePortState(new UpdatePortStateArgs(m_PortState));
@@ -1130,11 +1137,18 @@ namespace JaldaTix
                 OnReceivedMessage(new ReceivedMessageArgs(msgProcessing));                             
             }         
 
-            // A failed decode goes through the same retry and removal path as a missing reply.
+            // Clearing the buffer and rearming the header check must come before the next
+            // transmit, or the next reply would be added to this one.
+            m_RXDataBuffer.Clear();
+            m_LookForHeader = true;            
+
+            // A failed decode goes through the same retry and removal path as a missing reply,
+            // which sends the next request itself.
             if (decodeFailed)
             {
                 //Rebuff attempts at high attempts
                 SerialPort_FailedComms(CommsFailureType.InvalidResponse);
+                return;
             }
             else
             {
@@ -1142,11 +1156,6 @@ namespace JaldaTix
                 // queued message.
                 m_TXAttempt = 0;
             }
-
-            // Clearing the buffer and rearming the header check must come before the next
-            // transmit, or the next reply would be added to this one.
-            m_RXDataBuffer.Clear();
-            m_LookForHeader = true;            
 
             // When more is queued or a retry is pending, the next request is allowed to go out
             // straight away.
@@ -1268,6 +1277,9 @@ namespace JaldaTix
         private void SerialPort_ReceiveTimeout_Elapsed(object sender, ElapsedEventArgs e)
         {
             SerialPort_ReceiveTimeout.Stop();
+            // The bytes of a reply that stopped short are dropped, so the next reply starts the
+            // buffer.
+            m_RXDataBuffer.Clear();
             SerialPort_FailedComms(CommsFailureType.NoResponse);
         }
         #endregion 
@@ -1286,7 +1298,9 @@ namespace JaldaTix
             {
                 //Check if communications is even allowed.
                 bool Send = false;
-                if (m_TXBuffer.Count != 0 && SerialPort.IsOpen)
+                // A failed message is retried even when nothing else is queued, unless it is
+                // limited to one try.
+                if ((m_TXBuffer.Count != 0 || (m_TXAttempt != 0 && !m_CurrentMessage.LimitTX)) && SerialPort.IsOpen)
                 {                    
                     //Check it is ok to keep transmitting with no response
                     if (!m_TXOccurred || m_TXAfterRX)
@@ -1392,7 +1406,7 @@ namespace JaldaTix
             // An empty name, or a name that only becomes empty after trimming, sets the set point
             // to closed and closes the port. A name that fails the COM check is rejected without
             // changing anything.
-            if (PortName != "" && PortName != string.Empty)
+            if (PortName != null && PortName != string.Empty)
             {
                 try
                 {

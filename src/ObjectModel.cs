@@ -51,13 +51,13 @@ namespace JaldaTix
         private static readonly string _LogFileName = FormMain.AppDataLoc + "\\ErrorLog.log";
 
         private static object fileLock = new object();
+        private static readonly object countLock = new object();
 
         public static void Log(string Message)
         {
             // ActiveThreads is raised before the thread starts so a reader never sees zero while a
-            // write is pending; the unsynchronised ++ and -- can lose counts under concurrent
-            // calls.
-            ActiveThreads++;
+            // write is pending; its own lock keeps concurrent calls from losing counts.
+            lock (countLock) ActiveThreads++;
             // Each message gets its own thread, so calls return at once and messages may reach the
             // file out of call order; only the lock keeps lines from interleaving.
             Thread LogFile = new Thread(WriteError);
@@ -82,7 +82,7 @@ namespace JaldaTix
             }
             finally
             {
-                ActiveThreads--;
+                lock (countLock) ActiveThreads--;
             }
 
         }

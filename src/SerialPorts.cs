@@ -31,6 +31,8 @@ namespace JaldaTix
 			//wait until everything's checked
 			foreach (ManualResetEvent REvent in ResetEvents)
 				REvent.WaitOne();
+			foreach (ManualResetEvent REvent in ResetEvents)
+				REvent.Close();
 
 			//count the number available
 			int AvailableCount =0;
@@ -85,6 +87,8 @@ namespace JaldaTix
 			//wait until everything's checked
 			foreach (ManualResetEvent REvent in ResetEvents)
 				REvent.WaitOne();
+			foreach (ManualResetEvent REvent in ResetEvents)
+				REvent.Close();
 
 			//count the number available
 			int AvailableCount =0;
@@ -148,9 +152,13 @@ namespace JaldaTix
 				string x1 = x.Replace("COM", "");
 				string y1 = y.Replace("COM", "");
 
-				//now, where numeric values
-				int n1 = Convert.ToInt32(x1);
-				int n2 = Convert.ToInt32(y1);
+				//now, where numeric values; other names follow the numbered ones, by name
+				int n1, n2;
+				bool xNumber = int.TryParse(x1, out n1), yNumber = int.TryParse(y1, out n2);
+				if (xNumber != yNumber)
+					return xNumber ? -1 : 1;
+				if (!xNumber)
+					return String.CompareOrdinal(x, y);
 
 				//compare the numbers
 				return n1.CompareTo(n2);

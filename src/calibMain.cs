@@ -261,6 +261,8 @@ namespace JaldaTix
                         {
                             _PollMessageArrayIndex = 0;
                         }
+                        // The next unit's message goes with that unit's own limit.
+                        addrRetryLimit = _PollLimitRetry[_PollMessageArrayIndex / POLL_MESSAGES_PER_UNIT];
                     }
 
                     // The message is cloned so that setting LimitTX never changes the template in

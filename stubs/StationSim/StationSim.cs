@@ -126,12 +126,8 @@ static class StationSim
                     reply.AddRange(new[] { rq[2], rq[3], rq[4], rq[5] });
                     break;
                 case 15:
-                    // MODBUS.cs packs the last item into bit 0 of the last byte, working backwards.
-                    for (int k = 0; k < count; k++)
-                    {
-                        int j = count - 1 - k;
-                        WriteCoil(unit, start + k, (rq[7 + rq[6] - 1 - j / 8] & (1 << (j % 8))) != 0);
-                    }
+                    // Coil k is bit k % 8 of data byte k / 8, as Modbus packs them.
+                    for (int k = 0; k < count; k++) WriteCoil(unit, start + k, (rq[7 + k / 8] & (1 << (k % 8))) != 0);
                     reply.AddRange(new[] { rq[2], rq[3], rq[4], rq[5] });
                     break;
                 case 16:

@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using JaldaTix;
@@ -34,12 +36,21 @@ public class PollingTests
         return new ModbusMessage { UnitAddress = Unit, MessageType = 3, StartMemory = 0, NumberOfValues = 100 };
     }
 
-    private static byte[] ReadRequest(Peer peer)
+    // Reads requests until one starts with the given bytes: the unit's register read unless given.
+    // The unit's other polls are answered, so that their retries don't hold the line.
+    private static byte[] ReadRequest(Peer peer, params byte[] start)
     {
+        if (start.Length == 0) start = new byte[] { Unit, 3 };
         // Other requests keep coming, so the search ends at a deadline too.
         DateTime end = DateTime.Now.AddSeconds(30);
         byte[] request;
-        do request = peer.ReadFrame(8); while (request != null && (request[0] != Unit || request[1] != 3) && DateTime.Now < end);
+        while ((request = peer.ReadFrame(7)) != null)
+        {
+            request = request.Concat(peer.ReadFrame(request[1] == 15 || request[1] == 16 ? request[6] + 2 : 1)).ToArray();
+            if (request.Take(start.Length).SequenceEqual(start) || DateTime.Now > end) break;
+            if (request[0] == Unit && request[1] == 1) peer.Write(Peer.WithCrc(Unit, 1, 7, 0, 0, 0, 0, 0, 0, 0));
+            if (request[0] == Unit && request[1] == 3) peer.Write(RegisterReply());
+        }
         return request;
     }
 
@@ -112,6 +123,67 @@ public class PollingTests
                 // close could end after the next test's open and leave its port without comms.
                 for (int i = 0; i < 100 && MODBUS.Instance.PortState != SerialPortState.Closed; i++) Thread.Sleep(100);
             }
+        }
+    }
+
+    [Fact]
+    public void ARefusedReplyIsAskedForOnceMoreAtOnce()
+    {
+        using (Peer peer = new Peer("COM27"))
+        {
+            byte[] request = Peer.WithCrc(Unit, 3, 0, 0, 0, 1);
+            MODBUS.Instance.AddMessage(new ModbusMessage { UnitAddress = Unit, MessageType = 3, StartMemory = 0, NumberOfValues = 1 });
+            Assert.Equal(request, ReadRequest(peer, request));
+            byte[] reply = Peer.WithCrc(Unit, 3, 2, 0, 0);
+            reply[reply.Length - 1] ^= 0xFF;
+            peer.Write(reply);
+            // The retry comes even with nothing else queued, and once: the try after it waits
+            // for the retry's own reply.
+            Assert.Equal(request, peer.ReadFrame(8));
+            DateTime retried = DateTime.Now;
+            Assert.Equal(request, peer.ReadFrame(8));
+            Assert.True(DateTime.Now - retried > TimeSpan.FromSeconds(1.5));
+            peer.Write(Peer.WithCrc(Unit, 3, 2, 0, 0));
+        }
+    }
+
+    [Fact]
+    public void WritesGoOutAsModbusFrames()
+    {
+        using (Peer peer = new Peer("COM28"))
+        {
+            // A single register: eight bytes, the value high byte first.
+            MODBUS.Instance.AddMessage(new ModbusMessage { UnitAddress = Unit, MessageType = 6, StartMemory = 8, Data = new object[] { BitConverter.GetBytes((ushort)0x0102) } });
+            byte[] request = ReadRequest(peer, Unit, 6);
+            Assert.Equal(Peer.WithCrc(Unit, 6, 0, 8, 1, 2), request);
+            peer.Write(request);
+
+            // Coils: the first one in bit 0 of the first byte.
+            MODBUS.Instance.AddMessage(new ModbusMessage { UnitAddress = Unit, MessageType = 15, StartMemory = 5, Data = new object[] { true, false, false } });
+            request = ReadRequest(peer, Unit, 15);
+            Assert.Equal(Peer.WithCrc(Unit, 15, 0, 5, 0, 3, 1, 1), request);
+            peer.Write(Peer.WithCrc(request.Take(6).ToArray()));
+        }
+    }
+
+    [Fact]
+    public void APortThatFailsToOpenIsTriedAgainLater()
+    {
+        File.Delete("COM29");
+        MODBUS.Instance.SetPortName("COM29", SetSerialPortState.Open);
+        for (int i = 0; i < 100 && MODBUS.Instance.PortState != SerialPortState.Error; i++) Thread.Sleep(100);
+        Process socat = Process.Start(new ProcessStartInfo("socat", "PTY,link=COM29,raw,echo=0 PTY,link=peerCOM29,raw,echo=0") { UseShellExecute = false });
+        try
+        {
+            for (int i = 0; i < 450 && MODBUS.Instance.PortState != SerialPortState.Open; i++) Thread.Sleep(100);
+            Assert.Equal(SerialPortState.Open, MODBUS.Instance.PortState);
+        }
+        finally
+        {
+            MODBUS.Instance.SetPortState(SetSerialPortState.Close);
+            for (int i = 0; i < 100 && MODBUS.Instance.PortState != SerialPortState.Closed; i++) Thread.Sleep(100);
+            socat.Kill();
+            socat.WaitForExit();
         }
     }
 }
