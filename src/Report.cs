@@ -239,7 +239,7 @@ namespace JaldaTix
                 //use text
                 string Text = Properties.Settings.Default.CalibReports_HeaderTextValue;
                 SD.Font font = Properties.Settings.Default.CalibReports_HeaderTextFont;
-                PDFD.XFont f = new PDFD.XFont(font.Name, font.Size, font.Style);
+                PDFD.XFont f = new PDFD.XFont(font.Name, font.Size, (PDFD.XFontStyle)font.Style);
                 UsedSpace = DrawHeaderText(ref g, area, Text, f);
             }
             return UsedSpace;
@@ -267,6 +267,7 @@ namespace JaldaTix
                     UsedSpace.Width = area.Width;
                     UsedSpace.Height = img.PointHeight * scale;
                     g.DrawImage(img, UsedSpace);
+                    img.Dispose();
                 }
                 else
                 {
@@ -476,10 +477,9 @@ namespace JaldaTix
                 {
                     string[] tols = Data.Tolerances.Split('|');
                     // The tolerances are read in groups of three, drawn as label, then "third
-                    // (second)". For example, "a|b|c" shows a with "c (b)". A count that is not a
-                    // multiple of three overruns the array, and the exception is caught in
-                    // GenerateReport.
-                    for (int i = 0; i < tols.Length; i = i + 3)
+                    // (second)". For example, "a|b|c" shows a with "c (b)". Parts left over after
+                    // the last whole group are not drawn.
+                    for (int i = 0; i + 2 < tols.Length; i = i + 3)
                     {
                         LHB.Y += line1;
                         RHTB.Y += line1;
@@ -768,10 +768,8 @@ namespace JaldaTix
                     if (dataRow != null)
                     {
                         gotSpread = true;
-                        // TipsTheoretical must parse as a number here. On a blank request it is
-                        // empty, so Convert throws, the exception is caught in GenerateReport, and
-                        // the table is not drawn.
-                        var meanTheoretical = Convert.ToSingle(data.TipsTheoretical);
+                        // An empty TipsTheoretical, as the static details allow, is taken as 0.
+                        var meanTheoretical = data.TipsTheoretical == string.Empty ? 0f : Convert.ToSingle(data.TipsTheoretical);
                         // The row's mean is compared with the theoretical tip count to choose the
                         // sign. DeviationPct is shown as a size with the sign added, so it is
                         // expected to be non-negative.

@@ -49,8 +49,8 @@ namespace JaldaTix {
       Model = (string)cloneOf.Model.Clone();
       CatchSize = (string)cloneOf.CatchSize.Clone();
       BucketSize = (string)cloneOf.BucketSize.Clone();
-      // The nozzle array is shared with the source, so edits to its cells show up in both objects.
-      Nozzles = cloneOf.Nozzles;
+      // The nozzle array is copied, so edits to its cells stay in one object.
+      Nozzles = (string[,])cloneOf.Nozzles.Clone();
       BucketCapacityTheoretical = (string)cloneOf.BucketCapacityTheoretical.Clone();
       BucketCapacityPractical = (string)cloneOf.BucketCapacityPractical.Clone();
       TipsTheoretical = (string)cloneOf.TipsTheoretical.Clone();

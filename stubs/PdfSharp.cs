@@ -194,11 +194,6 @@ namespace PdfSharp.Drawing
             Style = (int)style;
         }
 
-        public XFont(string familyName, double emSize, SD.FontStyle style)
-            : this(familyName, emSize, (XFontStyle)style)
-        {
-        }
-
         internal Core.XFont ToCore()
         {
             return new Core.XFont(Name, Size, (Core.XFontStyleEx)Style);
@@ -229,6 +224,11 @@ namespace PdfSharp.Drawing
         public double PointHeight
         {
             get { return _image.PointHeight; }
+        }
+
+        public void Dispose()
+        {
+            _image.Dispose();
         }
 
         internal Core.XImage ToCore()

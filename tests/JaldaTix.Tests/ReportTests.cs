@@ -38,16 +38,21 @@ public class ReportTests
         return (ReportTestData)typeof(CalibReports).GetMethod("BuildTestData", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).Invoke(null, new object[] { data });
     }
 
+    private static string PdfText(string file)
+    {
+        Process pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "\"" + file + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
+        string text = pdftotext.StandardOutput.ReadToEnd();
+        pdftotext.WaitForExit();
+        return text;
+    }
+
     [Fact]
     public void TheCertificatePdfHoldsTheUnitAndEveryTestWithItsFailReason()
     {
         StationData data = TestedStation();
         CalibReports.AutoPDF(data);
 
-        string file = Path.Combine(FormMain.AppDataLoc, "Reports", data.Model.Name + "_" + data.Model.Serial + ".pdf");
-        Process pdftotext = Process.Start(new ProcessStartInfo("pdftotext", "\"" + file + "\" -") { UseShellExecute = false, RedirectStandardOutput = true });
-        string text = pdftotext.StandardOutput.ReadToEnd();
-        pdftotext.WaitForExit();
+        string text = PdfText(Path.Combine(FormMain.AppDataLoc, "Reports", data.Model.Name + "_" + data.Model.Serial + ".pdf"));
         Assert.Contains(data.Model.Serial, text);
         Assert.Contains("TB200", text);
         Assert.Contains("N3-SERIAL", text);
@@ -73,5 +78,18 @@ public class ReportTests
                     if (page.GetPixel(x, y).GetBrightness() < 0.5f) dark++;
             Assert.True(dark > 2000, dark.ToString());
         }
+    }
+
+    [Fact]
+    public void TheTableIsDrawnWithNoTheoreticalTipsAndAToleranceLeftOver()
+    {
+        ReportTestData data = BuildTestData(TestedStation());
+        data.TipsTheoretical = string.Empty;
+        data.Tolerances += "|";
+        string file = Path.GetTempFileName();
+        new Report().GeneratePDF(data, file);
+        string text = PdfText(file);
+        Assert.Contains("104.5", text);
+        Assert.Contains("Reed sw. mismatch - 125 mm/hr test 2 (105/103).", text);
     }
 }
