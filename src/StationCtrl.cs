@@ -232,10 +232,11 @@ namespace JaldaTix
                     result = null;
                 }
 
+                // Positions are register addresses, so a reply that starts past 0 lands right.
                 if (Data.Side == StationSide.Left)
-                    registerPos = PlcMemory;
+                    registerPos = addr;
                 else
-                    registerPos = PlcMemory - 40;
+                    registerPos = addr - 40;
 
                 switch (registerPos)
                 {
@@ -325,9 +326,9 @@ namespace JaldaTix
                         break;
                 }
 
-                // This is keyed on the raw offset, not the side-adjusted one, because both sides
-                // read the same shared block.
-                switch (PlcMemory)
+                // This is keyed on the register address, not the side-adjusted one, because both
+                // sides read the same shared block.
+                switch (addr)
                 {
                     case 80:
                         Data.StationVersion.Major = (result != null ? Convert.ToInt32(result.Value) : -1);
@@ -1222,14 +1223,13 @@ namespace JaldaTix
         private void Process_SelectNozzles(int NozzleValue)
         {
             // The radius goes to the station in millimetres. A millimetre diameter is halved, and
-            // an inch diameter is multiplied by 12.9, which is 25.4 / 2 rounded, e.g. 8 in gives
-            // 103.2 mm.
+            // an inch diameter is multiplied by 12.7, which is 25.4 / 2, e.g. 8 in gives 101.6 mm.
             float CatchSizeRadius = Data.Model.CatchSize.Units == UnitsType.millimeters ?
                 Data.Model.CatchSize.Diameter / 2f :
-                Data.Model.CatchSize.Diameter * 12.9f;
+                Data.Model.CatchSize.Diameter * 12.7f;
             // The write is skipped when both the nozzle and the catch size already match what the
             // station holds, so repeated iterations with the same nozzles send nothing.
-            if (Data.CurrentNozzle != NozzleValue || Data.CatchSize != CatchSizeRadius)
+            if (Data.CurrentNozzle != NozzleValue || Data.PLCCatchSize != CatchSizeRadius)
             {
                 ModbusMessage selectNozzle = new ModbusMessage();
                 selectNozzle.UnitAddress = Data.Address;
@@ -1247,10 +1247,10 @@ namespace JaldaTix
 
                 // Flush nozzle selection
                 _nozNumReader.Reset();
-                // The write is resent every 5 seconds until the nozzle register read back equals
-                // the requested value. A station that never confirms keeps this loop running until
-                // the process is cancelled.
-                while (Data.CurrentNozzle != NozzleValue)
+                // The write is resent every 5 seconds until the nozzle and catch size registers read
+                // back equal the requested values. A station that never confirms keeps this loop
+                // running until the process is cancelled.
+                while (Data.CurrentNozzle != NozzleValue || Data.PLCCatchSize != CatchSizeRadius)
                 {
                     if (_canceller.Token.IsCancellationRequested) return;
                     IComms.AddMessage(selectNozzle);
@@ -1325,7 +1325,7 @@ namespace JaldaTix
                     Insert.Parameters.AddWithValue("TestFailReason", failconBuilder.ToString());
 
                     // An InvalidOperationException is ignored, so the State check below decides
-                    // whether the insert runs.
+                    // whether the insert runs or the run is aborted.
                     try
                     {
                         Database.Open();
@@ -1340,6 +1340,8 @@ namespace JaldaTix
                     {
                         if (Database.State != System.Data.ConnectionState.Closed)
                             Insert.ExecuteNonQuery();
+                        else
+                            throw new InvalidOperationException("The test database is not open.");
                     }
                     catch (Exception ex)
                     {
@@ -1457,7 +1459,10 @@ namespace JaldaTix
                 {
                     // The existence check decides between update and insert. Both key on model
                     // name and serial, joined as "Name_Serial" for ProductID.
-                    if (existCheck.ExecuteReader().HasRows)
+                    var existing = existCheck.ExecuteReader();
+                    bool exists = existing.HasRows;
+                    existing.Close();
+                    if (exists)
                     {
                         try
                         {

@@ -289,6 +289,9 @@ namespace JaldaTix
                     }
                 }
 
+                // A rate outside every band has no tolerance.
+                if (maxTol == float.MaxValue) maxTol = 0;
+
                 float upperTipLimit = (float)Math.Round(Model.Bucket.TheoreticalTips * (1 + maxTol), 1);
                 float lowerTipLimit = (float)Math.Round(Model.Bucket.TheoreticalTips * (1 - maxTol), 1);
 
@@ -411,8 +414,9 @@ namespace JaldaTix
                     {
                         Load_ExtractData((StationData)deserializer.Deserialize(openFileStream));
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Logger.Log(String.Format("Failed to load station data.\n{0}", ex.ToString()));
                     }
                 }
             }
@@ -487,17 +491,19 @@ namespace JaldaTix
         /// <param name="FilePath">Filepath to be used for the save</param>
         public void Save(string FilePath)
         {
-            // Need a static copy, otherwise the handlers would attempt to be serialised.
-            HistoryDataUpdated = null;
-            StationStatusUpdated = null;
-            TestListUpdated = null;
-            TestProgressUpdated = null;
-            UnitDataUpdated = null;
+            // Need a static copy, otherwise the handlers would attempt to be serialised. The
+            // copy's handlers are cleared, so this station keeps its own.
+            StationData copy = (StationData)MemberwiseClone();
+            copy.HistoryDataUpdated = null;
+            copy.StationStatusUpdated = null;
+            copy.TestListUpdated = null;
+            copy.TestProgressUpdated = null;
+            copy.UnitDataUpdated = null;
 
             using (Stream SaveFileStream = File.Create(FilePath))
             {
                 BinaryFormatter serializer = new BinaryFormatter();
-                serializer.Serialize(SaveFileStream, this);
+                serializer.Serialize(SaveFileStream, copy);
             }
         }
         

@@ -86,7 +86,11 @@ public class SetUpTests
     {
         StationData station = SetUp();
         string file = Path.GetTempFileName();
+        bool updated = false;
+        station.TestListUpdated += (sender, e) => updated = true;
         station.Save(file);
+        station.TriggerTestListUpdate();
+        Assert.True(updated);
 
         StationData loaded = new StationData();
         loaded.Load(file);

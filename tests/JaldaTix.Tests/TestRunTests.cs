@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Mono.Data.Sqlite;
 using System.Linq;
 using System.Threading;
@@ -38,10 +39,11 @@ public class TestRunTests
         }
     }
 
+    private static readonly string DatabaseFile = FormMain.DBFileConnStr.Substring(FormMain.DBFileConnStr.IndexOf("Data Source=") + 12).Replace('\\', '/');
+
     private static object[] StoredRow(StationData data)
     {
-        string file = FormMain.DBFileConnStr.Substring(FormMain.DBFileConnStr.IndexOf("Data Source=") + 12).Replace('\\', '/');
-        using (SqliteConnection database = new SqliteConnection("Data Source=" + file))
+        using (SqliteConnection database = new SqliteConnection("Data Source=" + DatabaseFile))
         {
             database.Open();
             SqliteCommand select = new SqliteCommand("SELECT StationID, Count01L, Count01R, Mean, PassText, FailReason FROM TestData WHERE ProductID = @ProductID", database);
@@ -105,5 +107,39 @@ public class TestRunTests
         Assert.Equal("Drain too slow. Suspected blocked nozzle.", data.OutputStream[1]);
         Assert.Equal(StationData.CycleStates.idle, data.CycleState);
         Assert.Null(StoredRow(data));
+    }
+
+    [Fact]
+    public void AnInchCatchSizeReachesTheStationAsItsRadiusInMillimetres()
+    {
+        StationData data = Run("", false, s =>
+        {
+            // The station holds the run's nozzle already, with another catch size.
+            MODBUS.Instance.AddMessage(new ModbusMessage { UnitAddress = 1, MessageType = 0x10, StartMemory = 8, Data = new object[] { BitConverter.GetBytes(4f), BitConverter.GetBytes(100f) } });
+            for (int i = 0; i < 100 && !(s.Data.CurrentNozzle == 4 && s.Data.PLCCatchSize == 100f); i++) Rig.Pump(100);
+            s.Data.Model = FormMain.TbrgModels.Models.Single(m => m.Name == "TB8").ToSelectModel();
+            s.StartProcess();
+        });
+        Assert.True(data.TestCompleted);
+        Assert.Equal(101.6f, data.PLCCatchSize);
+    }
+
+    [Fact]
+    public void ATestWhoseResultCannotBeStoredIsAborted()
+    {
+        File.Move(DatabaseFile, DatabaseFile + ".away");
+        Directory.CreateDirectory(DatabaseFile);
+        StationData data;
+        try
+        {
+            data = Run("--tips 104", false);
+        }
+        finally
+        {
+            Directory.Delete(DatabaseFile);
+            File.Move(DatabaseFile + ".away", DatabaseFile);
+        }
+        Assert.Equal("Test aborted due to system error.", data.OutputStream[0]);
+        Assert.Equal("Failed to save test data to database.", data.OutputStream[1]);
     }
 }
