@@ -58,10 +58,10 @@ namespace JaldaTix
         private System.Windows.Forms.GroupBox gbTest;
         private System.Windows.Forms.DataGridView dgvTests;
         private System.Data.DataColumn dataColumn8;
-        private System.Windows.Forms.Button btnModelUp;
+        private System.Windows.Forms.Button btnTestUp;
         private System.Windows.Forms.Button btnTestRemove;
         private System.Windows.Forms.Button btnTestAdd;
-        private System.Windows.Forms.Button btnModelDown;
+        private System.Windows.Forms.Button btnTestDown;
         private System.Windows.Forms.DataGridViewCheckBoxColumn Noz1;
         private System.Windows.Forms.DataGridViewCheckBoxColumn Noz2;
         private System.Windows.Forms.DataGridViewCheckBoxColumn Noz3;
@@ -594,7 +594,7 @@ namespace JaldaTix
             _station.AutoPDF = cbAutoPDF.Checked;
         }
 
-        private void btnModelUp_Click(object sender, EventArgs e)
+        private void btnTestUp_Click(object sender, EventArgs e)
         {
             if (dgvTests.SelectedCells.Count > 0)
             {
@@ -616,7 +616,7 @@ namespace JaldaTix
                 }
             }
         }
-        private void btnModelDown_Click(object sender, EventArgs e)
+        private void btnTestDown_Click(object sender, EventArgs e)
         {
             if (dgvTests.SelectedCells.Count > 0)
             {
@@ -782,8 +782,8 @@ namespace JaldaTix
             this.btnTestSave = new System.Windows.Forms.Button();
             this.btnTestRemove = new System.Windows.Forms.Button();
             this.btnTestAdd = new System.Windows.Forms.Button();
-            this.btnModelDown = new System.Windows.Forms.Button();
-            this.btnModelUp = new System.Windows.Forms.Button();
+            this.btnTestDown = new System.Windows.Forms.Button();
+            this.btnTestUp = new System.Windows.Forms.Button();
             this.dgvTests = new System.Windows.Forms.DataGridView();
             this.Noz1 = new System.Windows.Forms.DataGridViewCheckBoxColumn();
             this.Noz2 = new System.Windows.Forms.DataGridViewCheckBoxColumn();
@@ -1103,8 +1103,8 @@ namespace JaldaTix
             this.gbTest.Controls.Add(this.btnTestSave);
             this.gbTest.Controls.Add(this.btnTestRemove);
             this.gbTest.Controls.Add(this.btnTestAdd);
-            this.gbTest.Controls.Add(this.btnModelDown);
-            this.gbTest.Controls.Add(this.btnModelUp);
+            this.gbTest.Controls.Add(this.btnTestDown);
+            this.gbTest.Controls.Add(this.btnTestUp);
             this.gbTest.Controls.Add(this.dgvTests);
             this.gbTest.Location = new System.Drawing.Point(12, 406);
             this.gbTest.Name = "gbTest";
@@ -1153,27 +1153,27 @@ namespace JaldaTix
             this.btnTestAdd.UseVisualStyleBackColor = true;
             this.btnTestAdd.Click += new System.EventHandler(this.btnTestAdd_Click);
             // 
-            // btnModelDown
+            // btnTestDown
             // 
-            this.btnModelDown.Image = global::JaldaTix.Properties.Resources._112_DownArrowShort_Blue_16x16_72;
-            this.btnModelDown.ImageAlign = System.Drawing.ContentAlignment.BottomCenter;
-            this.btnModelDown.Location = new System.Drawing.Point(344, 92);
-            this.btnModelDown.Name = "btnModelDown";
-            this.btnModelDown.Size = new System.Drawing.Size(24, 24);
-            this.btnModelDown.TabIndex = 14;
-            this.btnModelDown.UseVisualStyleBackColor = true;
-            this.btnModelDown.Click += new System.EventHandler(this.btnModelDown_Click);
+            this.btnTestDown.Image = global::JaldaTix.Properties.Resources._112_DownArrowShort_Blue_16x16_72;
+            this.btnTestDown.ImageAlign = System.Drawing.ContentAlignment.BottomCenter;
+            this.btnTestDown.Location = new System.Drawing.Point(344, 92);
+            this.btnTestDown.Name = "btnTestDown";
+            this.btnTestDown.Size = new System.Drawing.Size(24, 24);
+            this.btnTestDown.TabIndex = 14;
+            this.btnTestDown.UseVisualStyleBackColor = true;
+            this.btnTestDown.Click += new System.EventHandler(this.btnTestDown_Click);
             // 
-            // btnModelUp
+            // btnTestUp
             // 
-            this.btnModelUp.Image = global::JaldaTix.Properties.Resources._112_UpArrowShort_Blue_16x16_72;
-            this.btnModelUp.Location = new System.Drawing.Point(344, 62);
-            this.btnModelUp.Name = "btnModelUp";
-            this.btnModelUp.Size = new System.Drawing.Size(24, 24);
-            this.btnModelUp.TabIndex = 13;
-            this.btnModelUp.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
-            this.btnModelUp.UseVisualStyleBackColor = true;
-            this.btnModelUp.Click += new System.EventHandler(this.btnModelUp_Click);
+            this.btnTestUp.Image = global::JaldaTix.Properties.Resources._112_UpArrowShort_Blue_16x16_72;
+            this.btnTestUp.Location = new System.Drawing.Point(344, 62);
+            this.btnTestUp.Name = "btnTestUp";
+            this.btnTestUp.Size = new System.Drawing.Size(24, 24);
+            this.btnTestUp.TabIndex = 13;
+            this.btnTestUp.TextImageRelation = System.Windows.Forms.TextImageRelation.ImageAboveText;
+            this.btnTestUp.UseVisualStyleBackColor = true;
+            this.btnTestUp.Click += new System.EventHandler(this.btnTestUp_Click);
             // 
             // dgvTests
             // 

@@ -606,7 +606,7 @@ namespace JaldaTix
         {
             lock(m_PortOperationLock)
             {
-                int IfaceCount = 0;
+                int AttemptCount = 0;
                 bool serialError = true;
                 m_OpeningPort = true;
                 // An enabled open timer means a retry is already scheduled, so this pass does
@@ -615,7 +615,7 @@ namespace JaldaTix
                 {
                     try
                     {
-                        IfaceCount++;
+                        AttemptCount++;
                         m_PortState = SerialPortState.Opening;
                         OnUpdatePortState(new UpdatePortStateArgs(SerialPortState.Opening));
                         SerialPort.PortName = m_PortName;
@@ -634,13 +634,13 @@ namespace JaldaTix
                         m_PortState = SerialPortState.Error;
                         OnUpdatePortState(new UpdatePortStateArgs(SerialPortState.Error));
 
-                        if (IfaceCount >= 5 && !m_PortOpenError)
+                        if (AttemptCount >= 5 && !m_PortOpenError)
                         {
                             serialError = true;
                             m_PortOpenError = true;
                             break;
                         }
-                        else if (IfaceCount >= 5)
+                        else if (AttemptCount >= 5)
                         { 
                             serialError = true;
                             break;
@@ -653,13 +653,13 @@ namespace JaldaTix
                         m_PortState = SerialPortState.Error;
                         OnUpdatePortState(new UpdatePortStateArgs(SerialPortState.Error));
 
-                        if (IfaceCount >= 5 && !m_PortOpenError)
+                        if (AttemptCount >= 5 && !m_PortOpenError)
                         {
                             serialError = true;
                             m_PortOpenError = true;
                             break;
                         }
-                        else if (IfaceCount >= 5)
+                        else if (AttemptCount >= 5)
                         {
                             serialError = true;
                             break;
@@ -680,13 +680,13 @@ namespace JaldaTix
                         m_PortState = SerialPortState.Error;
                         OnUpdatePortState(new UpdatePortStateArgs(SerialPortState.Error));
 
-                        if (IfaceCount >= 5 && !m_PortOpenError)
+                        if (AttemptCount >= 5 && !m_PortOpenError)
                         {
                             serialError = true;
                             m_PortOpenError = true;
                             break;
                         }
-                        else if (IfaceCount >= 5)
+                        else if (AttemptCount >= 5)
                         {
                             serialError = true;
                             break;
@@ -701,13 +701,13 @@ namespace JaldaTix
                         m_PortState = SerialPortState.Error;
                         OnUpdatePortState(new UpdatePortStateArgs(SerialPortState.Error));
 
-                        if (IfaceCount >= 5 && !m_PortOpenError)
+                        if (AttemptCount >= 5 && !m_PortOpenError)
                         {
                             serialError = true;
                             m_PortOpenError = true;
                             break;
                         }
-                        else if (IfaceCount >= 5)
+                        else if (AttemptCount >= 5)
                         {
                             serialError = true;
                             break;
@@ -721,13 +721,13 @@ namespace JaldaTix
                         m_PortState = SerialPortState.Error;
                         OnUpdatePortState(new UpdatePortStateArgs(SerialPortState.Error));
 
-                        if (IfaceCount >= 5 && !m_PortOpenError)
+                        if (AttemptCount >= 5 && !m_PortOpenError)
                         {
                             serialError = true;
                             m_PortOpenError = true;
                             break;
                         }
-                        else if (IfaceCount >= 5)
+                        else if (AttemptCount >= 5)
                         {
                             serialError = true;
                             break;
@@ -740,13 +740,13 @@ namespace JaldaTix
                         m_PortState = SerialPortState.Error;
                         OnUpdatePortState(new UpdatePortStateArgs(SerialPortState.Error));
 
-                        if (IfaceCount >= 5 && !m_PortOpenError)
+                        if (AttemptCount >= 5 && !m_PortOpenError)
                         {
                             serialError = true;
                             m_PortOpenError = true;
                             break;
                         }
-                        else if (IfaceCount >= 5)
+                        else if (AttemptCount >= 5)
                         {
                             serialError = true;
                             break;
@@ -754,7 +754,7 @@ namespace JaldaTix
                     }
                     // After 5 failures, retries pause for 30 s rather than continuing in a tight
                     // loop. Setting serialError to false ends the while loop.
-                    if (serialError && IfaceCount >= 5)
+                    if (serialError && AttemptCount >= 5)
                     {
                         SerialPort_OpenTimeout.Start();
                         serialError = false;
@@ -797,8 +797,8 @@ namespace JaldaTix
             // Milliseconds allowed for each expected byte when the timeout for the rest of the
             // frame is set.
             const double processTime = 50.0;
-            ushort incID = 0;
-            ushort calcID = 255;
+            ushort incCRC = 0;
+            ushort calcCRC = 255;
             bool decodeFailed = false;
             byte[] buffer = new byte[3];
             ushort RxDataLength = 0;
@@ -989,16 +989,16 @@ namespace JaldaTix
                     {
                         // The received CRC is low byte first: the last byte is the high byte and
                         // the one before it is the low byte.
-                        incID = (ushort)(msgProcessing.RxMessage[msgProcessing.RxMessage.Length - 1] << 8);
-                        incID |= msgProcessing.RxMessage[msgProcessing.RxMessage.Length - 2];
-                        calcID = CRC16_Calculate(msgProcessing.RxMessage);
+                        incCRC = (ushort)(msgProcessing.RxMessage[msgProcessing.RxMessage.Length - 1] << 8);
+                        incCRC |= msgProcessing.RxMessage[msgProcessing.RxMessage.Length - 2];
+                        calcCRC = CRC16_Calculate(msgProcessing.RxMessage);
                     }
                     else
                     {
                         throw new Exception("Message length too short");
                     }
 
-                    if (calcID != incID)
+                    if (calcCRC != incCRC)
                     {
                         throw new Exception("Message CRC failed");
                     }                    
@@ -1586,7 +1586,7 @@ namespace JaldaTix
 
         #endregion
 
-        #region MODBUS_IHANDLER Interface
+        #region IMODBUS Interface
         #region Events
 
         /// <summary>

@@ -384,7 +384,7 @@ namespace JaldaTix
         {
             if (e.KeyData == Keys.F2 || e.KeyData == Keys.Return)
             {
-                tbBucketEdit_Show(sender);
+                bseBucketEdit_Show(sender);
             }
         }
 
@@ -392,7 +392,7 @@ namespace JaldaTix
         {
             if (lbBuckets.SelectedItem != null)
             {
-                tbBucketEdit_Show(sender);
+                bseBucketEdit_Show(sender);
             }
         }
 
@@ -400,7 +400,7 @@ namespace JaldaTix
         {
             if (lbBuckets.SelectedItem != null)
             {
-                tbBucketEdit_Show(sender);
+                bseBucketEdit_Show(sender);
             }
         }
 
@@ -428,7 +428,7 @@ namespace JaldaTix
             //redraw and select the new item
             DrawBucketList(sender, e);
             lbBuckets.SelectedIndex = lbBuckets.Items.Count - 1;
-            tbBucketEdit_Show(sender);
+            bseBucketEdit_Show(sender);
         }
 
         private void btnBucketRemove_Click(object sender, EventArgs e)
@@ -490,7 +490,7 @@ namespace JaldaTix
             DrawBucketList(sender, e);
         }
 
-        private void tbBucketEdit_Show(Object sender)
+        private void bseBucketEdit_Show(Object sender)
         {
             int i = lbModels.SelectedIndex;
             int j = lbBuckets.SelectedIndex;

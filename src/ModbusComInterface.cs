@@ -106,15 +106,15 @@ namespace JaldaTix
     /// </summary>
     public class UpdatePortStateArgs : EventArgs
     {
-        private SerialPortState l_PortState;
+        private SerialPortState m_PortState;
         public UpdatePortStateArgs(SerialPortState PortState)
         {
-            l_PortState = PortState;
+            m_PortState = PortState;
         }
 
         public SerialPortState PortState
         {
-            get { return l_PortState; }
+            get { return m_PortState; }
         }
     }
 

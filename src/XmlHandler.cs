@@ -317,8 +317,8 @@ namespace JaldaTix
 			//add a Catch to the model
 			XmlElement CatchValue = parent.OwnerDocument.CreateElement("Value");
 			CatchElement.AppendChild(CatchValue);
-			XmlText BucketValueText = parent.OwnerDocument.CreateTextNode(model.CatchSize.Diameter.ToString());
-			CatchValue.AppendChild(BucketValueText);
+			XmlText CatchValueText = parent.OwnerDocument.CreateTextNode(model.CatchSize.Diameter.ToString());
+			CatchValue.AppendChild(CatchValueText);
 
 			XmlElement CatchUnits = parent.OwnerDocument.CreateElement("Units");
 			CatchElement.AppendChild(CatchUnits);
@@ -341,8 +341,8 @@ namespace JaldaTix
 			parent.AppendChild(ModelElement);
 
 			//create a text node to hold the model name
-			XmlText BoatNameText = parent.OwnerDocument.CreateTextNode(model.Name);
-			ModelElement.AppendChild(BoatNameText);
+			XmlText ModelNameText = parent.OwnerDocument.CreateTextNode(model.Name);
+			ModelElement.AppendChild(ModelNameText);
 
 			Save_Catch(ModelElement, model);
 

@@ -515,10 +515,10 @@ namespace JaldaTix.Properties
 
         private void btnSetup_Click(object sender, EventArgs e)
         {
-            CalibSetUp connect = new CalibSetUp(_stationData);
-            if( connect.ShowDialog() == System.Windows.Forms.DialogResult.OK ) {
+            CalibSetUp setup = new CalibSetUp(_stationData);
+            if( setup.ShowDialog() == System.Windows.Forms.DialogResult.OK ) {
                 // update test data
-                StationData newSetup = connect.StationDetails;
+                StationData newSetup = setup.StationDetails;
                 _stationData.AutoPDF = newSetup.AutoPDF;
                 _stationData.AutoPrint = newSetup.AutoPrint;
                 _stationData.Model = newSetup.Model;
@@ -531,7 +531,7 @@ namespace JaldaTix.Properties
                 _stationData.TriggerTestListUpdate();
                 _stationData.TriggerTestProgressUpdate();
             }
-            connect.Dispose();
+            setup.Dispose();
         }
         
         // control buttons
