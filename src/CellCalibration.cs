@@ -5,7 +5,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Threading;
 using System.Timers;
-using System.Threading;
 
 namespace JaldaTix
 {
@@ -507,7 +506,7 @@ namespace JaldaTix
             tbInstructor_SetText(sb.ToString());
 
             // Stop once the cycle has finished or the user has pressed Abort
-            if ((int)_stationData.CycleState == 0 || _Abort != 0)
+            if (_stationData.CycleState == StationData.CycleStates.idle || _Abort != 0)
             {
                 CalibrateUpdate_Timer.Stop();
                 CalibrateUpdate_Timer.Elapsed -= new ElapsedEventHandler(CalibrateUpdate_Timer_Elapsed);

@@ -438,7 +438,7 @@ namespace JaldaTix
             UInt16 CRC = 0xFFFF;
             for (int i = 0; i < message.Length - 2; i++)
             {
-                CRC ^= (UInt16)(message[i]);
+                CRC ^= message[i];
                 for (int j = 0; j < 8; j++)
                 {
                     if ((CRC & 0x0001) != 0)
@@ -861,7 +861,7 @@ namespace JaldaTix
                                 // function, count, data, and CRC, which is 5 + count bytes. With
                                 // count 4 the frame is 9 bytes and the wait allowed is (4 + 2) ×
                                 // 50 = 300 ms.
-                                double calcTime = Convert.ToDouble((buffer[2] + 2) * processTime);
+                                double calcTime = (buffer[2] + 2) * processTime;
                                 SerialPort_DataTimeout = new System.Timers.Timer(calcTime);
                                 RxDataLength = (ushort)(5 + buffer[2]);
 

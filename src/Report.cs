@@ -752,7 +752,7 @@ namespace JaldaTix
                     }
 
                     // Fail Message & Reason
-                    if (dataRow != null && ((string)dataRow["PassText"]) != string.Format("Pass"))
+                    if (dataRow != null && ((string)dataRow["PassText"]) != "Pass")
                     {
                         fail = "Fail :";
                         reason = (string)dataRow["FailReason"];
@@ -1051,11 +1051,10 @@ namespace JaldaTix
                         if (data.DateOfTest != string.Empty && data.DateOfTest != null)
                         {
                             // Select highest date
-                            DateTime high = DateTime.ParseExact(data.DateOfTest.ToString(), "d/M/yyyy", CultureInfo.InvariantCulture);
-                            DateTime test;
+                            DateTime high = DateTime.ParseExact(data.DateOfTest, "d/M/yyyy", CultureInfo.InvariantCulture);
                             int dayresult;
 
-                            dayresult = DateTime.Compare(high, test = DateTime.ParseExact(row["TestDate"].ToString(), "d/M/yyyy", CultureInfo.InvariantCulture));
+                            dayresult = DateTime.Compare(high, DateTime.ParseExact(row["TestDate"].ToString(), "d/M/yyyy", CultureInfo.InvariantCulture));
 
                             // If the row's date is later, take it
                             if (dayresult < 0)

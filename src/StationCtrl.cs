@@ -495,7 +495,7 @@ namespace JaldaTix
                 {
                     ModbusMessage unlock = new ModbusMessage();
                     unlock.UnitAddress = Data.Address;
-                    unlock.MessageType = 0x05;
+                    unlock.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
                     if (Data.Side == StationSide.Left)
                         unlock.StartMemory = 7;
                     else
@@ -552,7 +552,7 @@ namespace JaldaTix
                     {
                         ModbusMessage runIn = new ModbusMessage();
                         runIn.UnitAddress = Data.Address;
-                        runIn.MessageType = 0x05;
+                        runIn.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
                         if (Data.Side == StationSide.Left)
                             runIn.StartMemory = 5;
                         else
@@ -575,7 +575,7 @@ namespace JaldaTix
                     {
                         ModbusMessage unlock = new ModbusMessage();
                         unlock.UnitAddress = Data.Address;
-                        unlock.MessageType = 0x05;
+                        unlock.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
                         if (Data.Side == StationSide.Left)
                             unlock.StartMemory = 7;
                         else
@@ -692,7 +692,7 @@ namespace JaldaTix
                         if (CancelToken_Cast.IsCancellationRequested) break;
                         ModbusMessage startProcess = new ModbusMessage();
                         startProcess.UnitAddress = Data.Address;
-                        startProcess.MessageType = 0x05;
+                        startProcess.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
                         if (Data.Side == StationSide.Left)
                             startProcess.StartMemory = 0;
                         else
@@ -791,9 +791,9 @@ namespace JaldaTix
                         // This is a running mean of the measured rate over iterations. With a
                         // previous mean of 10.0 after 2 iterations and a new reading of 13.0, the
                         // result is (10.0*2 + 13.0)/3 = 11.0.
-                        float measurate = (float)(hist.MeasureRate * iterPos);
+                        float measurate = hist.MeasureRate * iterPos;
                         measurate += Data.MeasuredRate;
-                        hist.MeasureRate = measurate / (float)(iterPos + 1);
+                        hist.MeasureRate = measurate / (iterPos + 1);
                         // The history entry is replaced at its index rather than edited in place,
                         // so the update event sees a changed list.
                         Data.History.RemoveAt(histPos);
@@ -977,7 +977,7 @@ namespace JaldaTix
                 --retry;
                 ModbusMessage stop = new ModbusMessage();
                 stop.UnitAddress = Data.Address;
-                stop.MessageType = 0x05;
+                stop.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
                 if (Data.Side == StationSide.Left)
                     stop.StartMemory = 3;
                 else
@@ -1086,7 +1086,7 @@ namespace JaldaTix
             {
                 ModbusMessage startProcess = new ModbusMessage();
                 startProcess.UnitAddress = Data.Address;
-                startProcess.MessageType = 0x05;
+                startProcess.MessageType = ModbusMessage.MessageTypes.ForceSingleCoil;
                 if (Data.Side == StationSide.Left)
                     startProcess.StartMemory = 2;
                 else
@@ -1233,7 +1233,7 @@ namespace JaldaTix
             {
                 ModbusMessage selectNozzle = new ModbusMessage();
                 selectNozzle.UnitAddress = Data.Address;
-                selectNozzle.MessageType = 0x10;
+                selectNozzle.MessageType = ModbusMessage.MessageTypes.WriteMultipleRegister;
                 if (Data.Side == StationSide.Left)
                     selectNozzle.StartMemory = 8;
                 else

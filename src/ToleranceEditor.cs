@@ -322,9 +322,9 @@ namespace JaldaTix
             // Printable ASCII from 32 to 126 is blocked unless it is a digit (48 to 57) or '.'.
             // This blocks '-', letters and spaces. Control keys such as Backspace, and characters
             // above 126, still pass.
-            if (e.KeyChar >= (char)32 && e.KeyChar < 127 && e.KeyChar != '.')
+            if (e.KeyChar >= 32 && e.KeyChar < 127 && e.KeyChar != '.')
             {
-                if ((e.KeyChar < (char)48) || (e.KeyChar > (char)57))
+                if ((e.KeyChar < 48) || (e.KeyChar > 57))
                 {
                     e.Handled = true;
                     ShowToolTip(sender, "Please only use numbers or the decimal point.");

@@ -138,16 +138,16 @@ namespace JaldaTix
                 m.UnitAddress = (byte)addr;
                 // Modbus function 1 reads coils and function 3 reads holding registers.
                 m.MessageType = 1;
-                m.StartMemory = (UInt16)0;
-                m.NumberOfValues = (UInt16)50; //only the first 50 bits, we don't know about the rest, so no point trying.
+                m.StartMemory = 0;
+                m.NumberOfValues = 50; //only the first 50 bits, we don't know about the rest, so no point trying.
                 _PollMessageArray[(addr - 1) * POLL_MESSAGES_PER_UNIT] = m;
 
                 //Read YC switch values.
                 m = new ModbusMessage();
                 m.UnitAddress = (byte)addr;
                 m.MessageType = 3; //YC is a 16-bit register.
-                m.StartMemory = (UInt16)0; //memory address 0 > YC1
-                m.NumberOfValues = (UInt16)100;
+                m.StartMemory = 0; //memory address 0 > YC1
+                m.NumberOfValues = 100;
                 _PollMessageArray[(addr - 1) * POLL_MESSAGES_PER_UNIT + 1] = m;
             }
 

@@ -395,7 +395,7 @@ namespace JaldaTix.Properties
                 }
             }
 
-            float now = (float)(DateTime.Now.TimeOfDay.Hours * 60 + DateTime.Now.Minute);
+            float now = DateTime.Now.TimeOfDay.Hours * 60 + DateTime.Now.Minute;
             float workADay = (now + (60 * totalTime)) % 1440;
             endHour = (int)(workADay / 60);
             endMins = (int)(workADay % 60);
